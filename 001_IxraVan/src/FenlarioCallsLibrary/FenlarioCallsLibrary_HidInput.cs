@@ -1,0 +1,40 @@
+namespace FenlarioCallsLibrary
+{
+    public enum FenlarioCallsLibrary_HidInput
+    {
+        Undefined = 0,
+        OffHook,
+        Mute,
+        Flash,
+        Redial,
+        Key0,
+        Key1,
+        Key2,
+        Key3,
+        Key4,
+        Key5,
+        Key6,
+        Key7,
+        Key8,
+        Key9,
+        KeyStar,
+        KeyPound,
+        KeyClear,
+        Online,
+        SpeedDial,
+        VoiceMail,
+        LineBusy,
+        RejectCall,
+        OutOfRange,
+        PseudoOffHook,
+        Button1,
+        Button2,
+        Button3,
+        VolumeUp,
+        VolumeDown,
+        FireAlarm,
+        JackConnection,
+        QDConnection,
+        HeadsetConnection
+    };
+}

@@ -1,0 +1,7 @@
+namespace IxraVan
+{
+    public class LoadError
+    {
+        public string ErrorMsg { get; set; }
+    }
+}

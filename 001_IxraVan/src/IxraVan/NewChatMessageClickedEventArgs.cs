@@ -1,0 +1,10 @@
+using System;
+
+namespace IxraVan
+{
+    public class NewChatMessageClickedEventArgs : EventArgs
+    {
+        public string Tag { get; set; }
+    }
+
+}

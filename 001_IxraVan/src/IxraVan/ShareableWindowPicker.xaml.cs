@@ -1,0 +1,8 @@
+namespace IxraVan
+{
+    public enum ShareableWindowType
+    {
+        Screen,
+        Window
+    }
+}

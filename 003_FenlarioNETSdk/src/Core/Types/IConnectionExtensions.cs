@@ -1,0 +1,11 @@
+using Fenlario.NET.Sdk.GNP;
+
+namespace Fenlario.NET.Sdk.Core.Types;
+
+internal static class IConnectionExtensions
+{
+    public static bool HasGnpSupport(this IConnection connection)
+    {
+        return ((IChannelCollection)connection).TryGetChannel<IDefaultGnpChannel>(out _);
+    }
+}

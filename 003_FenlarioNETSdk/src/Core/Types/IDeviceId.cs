@@ -1,0 +1,11 @@
+using Fenlario.NET.Sdk.ToolsAndHelpers;
+
+namespace Fenlario.NET.Sdk.Core.Types
+{
+    public interface IDeviceId
+    {
+        string Id { get; }
+        bool Equals(object obj);
+        string ToString();
+    }
+}

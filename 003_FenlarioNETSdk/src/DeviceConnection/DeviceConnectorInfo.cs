@@ -1,0 +1,16 @@
+namespace Fenlario.NET.Sdk.DeviceConnection
+{
+    internal class DeviceConnectorInfo
+    {
+        public DeviceConnectorInfo(string path, bool stdErrIsDebug, string arguments = "")
+        {
+            Path = path;
+            StdErrIsDebug = stdErrIsDebug;
+            Arguments = arguments;
+        }
+
+        public string Path { get; }
+        public bool StdErrIsDebug { get; }
+        public string Arguments { get; internal set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fenlario.NET.Sdk.DeviceConnection
+{
+    internal interface IDeviceConnectorFactory
+    {
+        IDeviceConnectorProcess Create();
+    }
+}

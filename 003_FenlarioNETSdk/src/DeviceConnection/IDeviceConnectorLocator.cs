@@ -1,0 +1,9 @@
+using Fenlario.NET.Sdk.Configuration;
+
+namespace Fenlario.NET.Sdk.DeviceConnection
+{
+    internal interface IDeviceConnectorLocator
+    {
+        DeviceConnectorInfo GetDeviceConnectorInfo(DeviceDiscoveryConfiguration configuration);
+    }
+}

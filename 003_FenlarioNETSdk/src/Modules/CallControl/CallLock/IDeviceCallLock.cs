@@ -1,0 +1,12 @@
+using System;
+using System.Threading.Tasks;
+
+namespace Fenlario.NET.Sdk.Modules.CallControl.CallLock
+{
+    internal interface IDeviceCallLock
+    {
+        IObservable<bool> LockHeld { get; }
+        IObservable<bool> TryTakeCallLock();
+        Task ReleaseCallLock();
+    }
+}

@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Linq;
+using Fenlario.NET.Sdk.Comm;
+using Fenlario.NET.Sdk.Core.Types;
+
+namespace Fenlario.NET.Sdk.Modules.CallControl.DeviceInit
+{
+    internal static class FindCallControlConnection
+    {
+        static readonly ConnectionType[] ConnectionPriority = {
+            ConnectionType.Usb,
+            ConnectionType.Indirect,
+            ConnectionType.Bluetooth
+        };
+        
+        static readonly (int usagePage, int usageId, ReportType reportType)[] CallControlDescriptors = {
+            (0xFF40, 23, ReportType.Output),
+            (0xFF40, 24, ReportType.Output),
+            (0xFF30, 158, ReportType.Output),
+            (0xFF40, 33, ReportType.Output),
+            (0xFF40, 9, ReportType.Output),
+            (0xFF40, 32, ReportType.Output)
+        };
+        
+        static bool SupportsCallControlOverHid(IHidChannel hidChannel)
+        {
+            return CallControlDescriptors
+                .Any(usage => hidChannel.FindDescriptor(usage.usagePage, usage.usageId, usage.reportType) != null);
+        }
+
+        public static bool IsCallControlConnection(IConnectionInternal connection, DeviceType deviceType)
+        {
+            return 
+                SupportsCallControlOverHid(connection.HidChannel)
+                && deviceType != DeviceType.Dongle
+                && deviceType != DeviceType.Other;
+        }
+
+        static List<IConnection> SortConnectionsByPriority(List<IConnection> connections)
+        {
+            connections.Sort((c1, c2) =>
+            {
+                var consideredIndexForC1 = System.Array.IndexOf(ConnectionPriority, c1.Type);
+                var consideredIndexForC2 = System.Array.IndexOf(ConnectionPriority, c2.Type);
+                return consideredIndexForC1 - consideredIndexForC2; 
+            });
+            return connections;
+        }
+        
+        public static IConnection? FindBestCallControlConnection(IDevice device)
+        {
+            return SortConnectionsByPriority(device.CurrentConnections).Find(connection =>
+                IsCallControlConnection((IConnectionInternal)connection, device.Type));
+        }
+    }
+}

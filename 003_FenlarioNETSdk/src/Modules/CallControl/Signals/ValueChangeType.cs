@@ -1,0 +1,8 @@
+namespace Fenlario.NET.Sdk.Modules.CallControl.Signals
+{
+    public enum ValueChangeType
+    {
+        Absolute,
+        Relative
+    }
+}

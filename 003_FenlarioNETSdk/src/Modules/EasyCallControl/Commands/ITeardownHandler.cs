@@ -1,0 +1,13 @@
+using System;
+using System.Reactive;
+using System.Threading.Tasks;
+
+namespace Fenlario.NET.Sdk.Modules.EasyCallControl.Commands
+{
+    internal interface ITeardownHandler
+    {
+        IObservable<Unit> OnTeardown { get; }
+        Task Teardown(bool tryReleaseCallLock = true);
+        void CheckActive();
+    }
+}

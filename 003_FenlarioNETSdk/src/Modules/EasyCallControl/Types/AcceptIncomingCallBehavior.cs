@@ -1,0 +1,8 @@
+namespace Fenlario.NET.Sdk.Modules.EasyCallControl.Types
+{
+    public enum AcceptIncomingCallBehavior
+    {
+        HoldCurrent,
+        EndCurrent
+    }
+}

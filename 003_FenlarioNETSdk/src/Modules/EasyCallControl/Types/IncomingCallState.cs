@@ -1,0 +1,11 @@
+namespace Fenlario.NET.Sdk.Modules.EasyCallControl.Types
+{
+    internal enum IncomingCallState
+    {
+        NoIncoming,
+        AwaitingResponse,
+        ResolvingResponse,
+        Accepted,
+        Rejected
+    }
+}

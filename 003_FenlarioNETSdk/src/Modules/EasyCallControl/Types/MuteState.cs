@@ -1,0 +1,9 @@
+namespace Fenlario.NET.Sdk.Modules.EasyCallControl.Types
+{
+    public enum MuteState
+    {
+        Muted,
+        Unmuted,
+        NoOngoingCalls
+    }
+}
