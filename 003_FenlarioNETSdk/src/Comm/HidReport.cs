@@ -1,5 +1,4 @@
 using System.Text;
-using HidValueType = Fenlario.NET.Sdk.DeviceConnector.Protocol.Events.HidValueType;
 using EventHidInput = Fenlario.NET.Sdk.DeviceConnector.Protocol.Events.EventHidInput;
 
 namespace Fenlario.NET.Sdk.Comm;

@@ -82,7 +82,7 @@ internal class ConnectionFactory : IConnectionFactory
             disconnectMonitor,
             hidChannel,
             new ChannelCollection(communicationChannels),
-            defaultDeviceType: deviceType);
+            deviceType: deviceType);
     }
 
     private async Task<(Address, DeviceType)> GetPreferredAddress(

@@ -66,7 +66,7 @@ namespace Fenlario.NET.Sdk.Core
                     return new LogEvent(
                         log.Message,
                         logLevel,
-                        stackLayer: StackLayer.NativeConsole);
+                        layer: StackLayer.NativeConsole);
                 })
                 .Subscribe(log => Logger.Write(log));
 

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Fenlario.NET.Sdk.Comm;
-using Fenlario.NET.Sdk.DeviceConnector.Protocol.Events;
 using Fenlario.NET.Sdk.GnProtocol;
 
 namespace Fenlario.NET.Sdk.GNP 

@@ -11,6 +11,7 @@ namespace Fenlario.NET.Sdk.Core.Types
         Error,
         Warning,
         Info,
-        Debug
+        Debug,
+        Verbose
     }
 }

@@ -57,7 +57,7 @@ namespace Fenlario.NET.Sdk.GNP.Serialization
                 return new byte[1];
             }
 
-            if (data[^1] != '\0')
+            if (data[data.Length - 1] != '\0')
             {
                 data += "\0";
             }

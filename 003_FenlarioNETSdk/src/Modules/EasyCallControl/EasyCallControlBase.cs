@@ -50,12 +50,12 @@ internal abstract class EasyCallControlBase : IEasyCallControlBase
 
     public Task Mute()
     {
-        return commands.MuteHandler.QueueSetMute(MuteState.Muted);
+        return commands.MuteHandler.QueueSetMute(Types.MuteState.Muted);
     }
 
     public Task Unmute()
     {
-        return commands.MuteHandler.QueueSetMute(MuteState.Unmuted);
+        return commands.MuteHandler.QueueSetMute(Types.MuteState.Unmuted);
     }
 
     public Task RejectIncomingCall()

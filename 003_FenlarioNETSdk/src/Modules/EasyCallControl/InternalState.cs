@@ -23,7 +23,7 @@ internal sealed class InternalState
     /// Io sideeffect of commands executed, that should not be applied/sent to client.
     /// Will automatically be removed after first signal is ignored
     /// </summary>
-    public (SignalType signalType, bool applicationState)[] IgnoreSignals { get; set; }
+    public (SignalType Type, bool Value)[] IgnoreSignals { get; set; }
     /// <summary>
     /// Toggled up/down to indicate swap/roll/flip request
     /// </summary>

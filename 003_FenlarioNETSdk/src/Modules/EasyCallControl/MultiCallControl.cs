@@ -32,17 +32,17 @@ internal class MultiCallControl : EasyCallControlBase, IMultiCallControl
 
     public Task AcceptIncomingCall(AcceptIncomingCallBehavior behavior = AcceptIncomingCallBehavior.EndCurrent)
     {
-        return commands.IncomingCallHandler.QueueAcceptIncomingCall(behavior);
+        return commands.IncomingCallHandler.QueueAcceptIncomingCall(behavior, false);
     }
 
     public Task Hold()
     {
-        return commands.HoldHandler.QueueSetHold(HoldState.OnHold);
+        return commands.HoldHandler.QueueSetHold(Types.HoldState.OnHold);
     }
 
     public Task Resume()
     {
-        return commands.HoldHandler.QueueSetHold(HoldState.NotOnHold);
+        return commands.HoldHandler.QueueSetHold(Types.HoldState.NotOnHold);
     }
 
     public Task EndAll()

@@ -50,6 +50,6 @@ internal class SingleCallControl : EasyCallControlBase, ISingleCallControl
     /// <inheritdoc cref="ISingleCallControl.AcceptIncomingCall" />
     public Task AcceptIncomingCall()
     {
-        return commands.IncomingCallHandler.QueueAcceptIncomingCall(AcceptIncomingCallBehavior.EndCurrent, setHookOff: false);
+        return commands.IncomingCallHandler.QueueAcceptIncomingCall(AcceptIncomingCallBehavior.EndCurrent, isAcceptedFromDevice: false);
     }
 }

@@ -1,3 +1,4 @@
+using System.Reactive;
 using System.Reactive.Subjects;
 using Fenlario.NET.Sdk.ToolsAndHelpers;
 using static System.Reactive.Linq.Observable;

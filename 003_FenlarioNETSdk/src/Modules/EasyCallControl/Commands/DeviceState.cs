@@ -36,7 +36,7 @@ internal class DeviceState : StateSubscriber
             {
                 try
                 {
-                    await hookHandler.QueueEndCall(sendOnHook: false, overrideSignals: false);
+                    await hookHandler.QueueEndCall(fromDevice: false, endAll: false);
                 }
                 catch (Exception)
                 {
@@ -50,10 +50,10 @@ internal class DeviceState : StateSubscriber
         for (var i = 0; i < ongoingCalls; i++)
             await hookHandler.QueueStartCall();
 
-        var isMuted = muted ? MuteState.MUTE_ON : MuteState.MUTE_OFF;
+        var isMuted = muted ? MuteState.Muted : MuteState.Unmuted;
         await muteHandler.QueueSetMute(isMuted);
 
-        var isOnHold = onHold ? HoldState.HOLD_ON : HoldState.HOLD_OFF;
+        var isOnHold = onHold ? HoldState.OnHold : HoldState.NotOnHold;
         await holdHandler.QueueSetHold(isOnHold);
     }
 }

@@ -110,7 +110,7 @@ namespace Fenlario.NET.Sdk.Modules.EasyCallControl.Commands
             }
             else if (
                 behavior == AcceptIncomingCallBehavior
-                    .LeaveCurrent // There is an active call that we don't want to end.
+                    .HoldCurrent // There is an active call that we don't want to end.
             )
             {
                 await hookHandler.StartCall(isAcceptedFromDevice);

@@ -9,15 +9,6 @@ using Fenlario.NET.Sdk.ToolsAndHelpers;
 
 namespace Fenlario.NET.Sdk.Modules.EasyCallControl.Commands
 {
-    interface ITeardownHandler
-    {
-        /// <summary>
-        /// Is run in order to teardown async streams when needed.
-        /// </summary>
-        IObservable<Unit> OnTeardown { get; }
-    }
-
-
     class TeardownHandler : ITeardownHandler
     {
         public IObservable<Unit> OnTeardown { get; }

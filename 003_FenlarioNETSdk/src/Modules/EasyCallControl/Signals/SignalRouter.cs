@@ -46,7 +46,7 @@ internal class SignalRouter : StateSubscriber
                         {
                             if (signal.Value && state.IncomingCall == IncomingCallState.AwaitingResponse)
                             {
-                                commands.IncomingCallHandler.QueueAcceptIncomingCall(AcceptIncomingCallBehavior.EndCurrent, setHookOff: true);
+                                commands.IncomingCallHandler.QueueAcceptIncomingCall(AcceptIncomingCallBehavior.EndCurrent, isAcceptedFromDevice: true);
                                 return;
                             }
 
@@ -55,7 +55,7 @@ internal class SignalRouter : StateSubscriber
                                 if (state.IncomingCall == IncomingCallState.AwaitingResponse)
                                     commands.HookHandler.QueueOffHook();
                                 else
-                                    commands.HookHandler.QueueEndCall(sendOnHook: true, overrideSignals: false);
+                                    commands.HookHandler.QueueEndCall(fromDevice: true, endAll: false);
                             }
 
                             if (signal.Value && state.OngoingCalls == 0)
@@ -64,14 +64,14 @@ internal class SignalRouter : StateSubscriber
 
         // Phone mute
         acceptedSignals.Where(signal => signal.Type == SignalType.PhoneMute)
-                       .Subscribe(_ => commands.MuteHandler.QueueToggleMute(initiatedByDevice: true));
+                       .Subscribe(_ => commands.MuteHandler.QueueToggleMute(fromDevice: true));
 
         // Flash
         acceptedSignals.Where(signal => signal.Type == SignalType.Flash)
                        .Subscribe(async _ =>
                         {
                             if (state.IncomingCall == IncomingCallState.AwaitingResponse)
-                                await commands.IncomingCallHandler.QueueAcceptIncomingCall(AcceptIncomingCallBehavior.HoldCurrent, setHookOff: true);
+                                await commands.IncomingCallHandler.QueueAcceptIncomingCall(AcceptIncomingCallBehavior.HoldCurrent, isAcceptedFromDevice: true);
                             else if (state.OngoingCalls > 1)
                                 await commands.SwapHandler.QueueSwapCalls();
                             else

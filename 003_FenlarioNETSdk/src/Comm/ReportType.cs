@@ -1,0 +1,8 @@
+namespace Fenlario.NET.Sdk.Comm;
+
+public enum ReportType
+{
+    Input,
+    Output,
+    Feature
+}

@@ -1,0 +1,6 @@
+namespace Fenlario.NET.Sdk.ConnectionDetection;
+
+internal interface IChildConnectionDetectorFactory
+{
+    IConnectionDetector CreateDetectorForParent(IConnectionEvent parentEvent);
+}

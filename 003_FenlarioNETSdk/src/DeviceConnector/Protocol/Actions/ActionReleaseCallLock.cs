@@ -1,0 +1,11 @@
+namespace Fenlario.NET.Sdk.DeviceConnector.Protocol.Actions;
+
+public class ActionReleaseCallLock : ActionBase
+{
+    public ActionReleaseCallLock(string transportId)
+    {
+        TransportId = transportId;
+    }
+
+    public string TransportId { get; }
+}

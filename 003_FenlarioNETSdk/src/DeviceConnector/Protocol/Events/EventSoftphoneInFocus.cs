@@ -1,0 +1,6 @@
+namespace Fenlario.NET.Sdk.DeviceConnector.Protocol.Events;
+
+public class EventSoftphoneInFocus : EventBase
+{
+    public bool InFocus { get; set; }
+}
