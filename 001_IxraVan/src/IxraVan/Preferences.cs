@@ -406,8 +406,8 @@ namespace IxraVan
 
         private GeolocationPermission _geolocationPermission;
         /// <summary>
-        /// Stored as the enum's integer value. The web page can set only Allowed or Denied through
-        /// setPreferences.
+        /// Stored as the enum's integer value. The web page can set only Allowed or Forbidden
+        /// through setPreferences.
         /// </summary>
         public GeolocationPermission AllowGeolocation
         {
@@ -901,7 +901,7 @@ namespace IxraVan
         {
             Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
             dlg.DefaultExt = ".wav"; // Default file extension
-            dlg.Filter = PC.WindowsSoundFiles + " (*.wav)|*.wav|" + PC.AllFiles + " (*.*)|*.*"; // Filter files by extension
+            dlg.Filter = PC.WindowsSoundFiles; // The resource text holds both entries with their patterns
 
             // Only the first browse in this object's lifetime starts in a fixed system media
             // folder; after that the dialog chooses its own start folder.
@@ -964,7 +964,7 @@ namespace IxraVan
         }
         public object getGeolocationPermissionOnly()
         {
-            // Same key and boolean shape as the getPreferences answer, so Unknown and Denied both
+            // Same key and boolean shape as the getPreferences answer, so Unknown and Forbidden both
             // report false.
             return new Dictionary<string, object>
             {
@@ -1073,9 +1073,9 @@ namespace IxraVan
                     }
                     else if (pref.Key == EXTERNAL_GEOLOCATION_PERMISSION)
                     {
-                        // Only Allowed or Denied can be set from the page; Unknown cannot be
+                        // Only Allowed or Forbidden can be set from the page; Unknown cannot be
                         // restored here.
-                        AllowGeolocation = (bool)pref.Value ? GeolocationPermission.Allowed : GeolocationPermission.Denied;
+                        AllowGeolocation = (bool)pref.Value ? GeolocationPermission.Allowed : GeolocationPermission.Forbidden;
                     }
                     else if (pref.Key == EXTERNAL_DOWNLOAD_DIRECTORY)
                     {

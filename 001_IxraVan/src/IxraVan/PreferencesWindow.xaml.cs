@@ -37,7 +37,7 @@ namespace IxraVan
             Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
 
             dlg.DefaultExt = ".wav";
-            dlg.Filter = pc_notification.Properties.Resources.WindowsSoundFiles + " (*.wav)|*.wav|" + pc_notification.Properties.Resources.AllFiles + " (*.*)|*.*";
+            dlg.Filter = pc_notification.Properties.Resources.WindowsSoundFiles;
 
             if (lastSelectedFile == null)
                 dlg.InitialDirectory = "C:\\Windows\\Media";

@@ -99,10 +99,10 @@ namespace IxraVan
     public class GoogleGeoArgs
     {
         /// <summary>
-        /// Internal field; serialized by Newtonsoft as "wifiAccessPoints" because the default
-        /// contract resolver includes non-public fields only when marked, so check the output if
-        /// this changes.
+        /// Internal field; marked so that Newtonsoft, whose default contract resolver leaves out
+        /// unmarked non-public fields, serializes it as "wifiAccessPoints".
         /// </summary>
+        [Newtonsoft.Json.JsonProperty]
         internal List<WifiAccessPoint> wifiAccessPoints;
     }
 
