@@ -37,21 +37,29 @@ internal class PacketAssembler : IPacketAssembler
         var packets = new List<Packet>();
         while (buffer.Count > 0)
         {
-            int length = buffer[0];
-            if (length >= Packet.MinLength && buffer.Count < length)
-                break; // wait for the rest of the packet
-
-            var packet = length >= Packet.MinLength ? Packet.Parse(buffer.Take(length).ToArray()) : null;
-            if (packet == null)
+            if (ParseAt(buffer, 0) is { } packet)
             {
-                buffer.RemoveAt(0); // not the start of a packet: resynchronize on the next byte
+                buffer.RemoveRange(0, buffer[0]);
+                packets.Add(packet);
                 continue;
             }
 
-            buffer.RemoveRange(0, length);
-            packets.Add(packet);
+            // A packet whose rest is still to come, unless a whole packet follows: then this was no packet's start.
+            if (buffer[0] >= Packet.MinLength && buffer.Count < buffer[0]
+                && !Enumerable.Range(1, buffer.Count - 1).Any(start => ParseAt(buffer, start) != null))
+                break;
+
+            buffer.RemoveAt(0); // resynchronize on the next byte
         }
 
         return packets;
+    }
+
+    private static Packet ParseAt(List<byte> buffer, int start)
+    {
+        int length = buffer[start];
+        return length >= Packet.MinLength && start + length <= buffer.Count
+            ? Packet.Parse(buffer.GetRange(start, length).ToArray())
+            : null;
     }
 }
