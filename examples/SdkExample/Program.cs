@@ -40,17 +40,18 @@ if (headset != null)
     call.HoldState.Subscribe(hold => Console.WriteLine($"  hold: {hold}"));
 
     var answered = call.SignalIncomingCall(30000);
-    Console.WriteLine($"  headset shows {Control("show a")}");
+    await call.RingState.FirstAsync(ringing => ringing);
+    await ShowHeadset();
     Console.WriteLine($"  pressing hook on the headset: {Control("press a hook")}");
     Console.WriteLine(await answered ? "  answered on the headset" : "  not answered");
-    Console.WriteLine($"  headset shows {Control("show a")}");
+    await ShowHeadset();
     await call.Mute();
-    Console.WriteLine($"  headset shows {Control("show a")}");
+    await ShowHeadset();
     await call.Hold();
-    Console.WriteLine($"  headset shows {Control("show a")}");
+    await ShowHeadset();
     await call.Resume();
     await call.EndCall();
-    Console.WriteLine($"  headset shows {Control("show a")}");
+    await ShowHeadset();
     await call.Teardown();
 }
 
@@ -58,6 +59,12 @@ Console.WriteLine("Unplug and plug devices through the control channel; press En
 Console.ReadLine();
 api.Dispose();
 return 0;
+
+async Task ShowHeadset()
+{
+    await Task.Delay(100); // the headset takes the change a moment after the SDK sends it
+    Console.WriteLine($"  headset shows {Control("show a")}");
+}
 
 string Control(string command)
 {

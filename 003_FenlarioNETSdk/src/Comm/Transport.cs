@@ -167,6 +167,6 @@ internal class Transport : ITransport
         this.transportCancellation?.Cancel();
         this.transportCancellation?.Dispose();
         this.deviceConnector?.Dispose();
-        this.events.Dispose();
+        this.events.OnCompleted();
     }
 }
