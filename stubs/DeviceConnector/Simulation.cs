@@ -139,8 +139,7 @@ internal sealed class Simulation
         var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         lock (gate)
         {
-            Log("Info", "Control: " + line.Trim());
-            return (words[0], words.Length) switch
+            var answer = (words[0], words.Length) switch
             {
                 ("show", 1) => string.Join(" | ", transports.Keys.Select(Show)),
                 ("show", 2) => Show(words[1]),
@@ -155,6 +154,12 @@ internal sealed class Simulation
                 ("exit", 1) => Done(() => Environment.Exit(1)),
                 _ => "error: unknown command"
             };
+            // A command that fails is logged as an error, as the connector logs a request it can't carry out.
+            if (answer.StartsWith("error"))
+                Log("Error", $"Control: {line.Trim()}: {answer}");
+            else
+                Log("Info", "Control: " + line.Trim());
+            return answer;
         }
     }
 
@@ -317,7 +322,19 @@ internal sealed class Simulation
         transport.Plugged = plug;
         transport.CallLock = null;
         send(plug ? Attach(transport) : new EventDetach { Id = transport.Id });
+        ResetUnreachableHeadsets();
         return "ok";
+    }
+
+    /// <summary>A headset that has lost its last connection is idle when it comes back: LEDs off, on-hook.</summary>
+    private void ResetUnreachableHeadsets()
+    {
+        foreach (var headset in new[] { headsetA, headsetB }.Where(h => !transports.Values.Any(t => t.Plugged && HeadsetsOn(t).Contains(h))))
+        {
+            headset.OffHook = false;
+            foreach (var led in headset.Leds.Keys.ToList())
+                headset.Leds[led] = 0;
+        }
     }
 
     private string Link(bool up)
@@ -326,6 +343,7 @@ internal sealed class Simulation
         {
             linkUp = up;
             SendChildEvent(up ? DeviceSubcommand.AttachEvent : DeviceSubcommand.DetachEvent);
+            ResetUnreachableHeadsets();
         }
 
         return "ok";

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using Fenlario.NET.Sdk.Core;
 using Fenlario.NET.Sdk.Core.Types;
 using Fenlario.NET.Sdk.Modules.EasyCallControl;
@@ -105,14 +106,13 @@ namespace FenlarioCallsLibrary
         
         private static EasyCallControlFactory easyCallControlFactory;
         /// <summary>
-        /// Filled by SetupEcc after the control has been created asynchronously, so an entry
-        /// appears some time after the device's id exists.
+        /// Filled by SetupEcc once the control has been created, before the host is told of the
+        /// device.
         /// </summary>
         private static ConcurrentDictionary<int, IMultiCallControl> easyCallControls = new ConcurrentDictionary<int, IMultiCallControl>();
 
         /// <summary>
-        /// Returns null for an unknown id or before SetupEcc has stored the control; every command
-        /// then skips its action.
+        /// Returns null for an unknown id; every command then skips its action.
         /// </summary>
         private static IMultiCallControl getEasyCallControl(int deviceID)
         {
@@ -341,12 +341,10 @@ namespace FenlarioCallsLibrary
                 connectedDevicesStates.TryAdd(deviceId, CurrentEccState);
 
                 WriteLog("Setting up Easy Call Control for device: " + device.Name);
-                // Not awaited, because SetupEcc is async void; the control is stored whenever its
-                // creation completes.
-                SetupEcc(device, null, deviceId);
+                // Awaited, so the control is stored before the host hears of the device.
+                await SetupEcc(device, null, deviceId);
                 
-                // Read once here for the ConnectionRemoved handler; it can still be null at this
-                // point, which that handler checks.
+                // Read once here for the ConnectionRemoved handler, now that SetupEcc has stored it.
                 IMultiCallControl easyCallControl = getEasyCallControl(deviceId);
 
                 device.ConnectionAdded.Subscribe(async connection =>
@@ -428,7 +426,7 @@ namespace FenlarioCallsLibrary
         /// subscription compares the reported value with the cached EccState; on a change it raises
         /// the matching host event, logs the new state and only then updates the cache.
         /// </summary>
-        private static async void SetupEcc(IDevice device, MultiInitialState initialState, int deviceID)
+        private static async Task SetupEcc(IDevice device, MultiInitialState initialState, int deviceID)
         {
             IMultiCallControl easyCallControl = null;
             if (initialState == null)

@@ -19,7 +19,9 @@ namespace Fenlario.NET.Sdk.Modules.CallControl.CallLock
             var action = new ActionRequestCallLock(transportId);
             var result = transport.DeviceConnectorEvents.OfType<EventResponseCallLock>()
                 .Where(x => x.TransportId == transportId)
-                .Take(1);
+                .Take(1)
+                .Replay(1);
+            result.Connect();
             transport.WriteAction(action);
             return result;
         }
@@ -33,8 +35,8 @@ namespace Fenlario.NET.Sdk.Modules.CallControl.CallLock
                 .Take(1)
                 .Replay(1);
 
-            transport.WriteAction(action);
             result.Connect();
+            transport.WriteAction(action);
 
             await result.Timeout(TimeSpan.FromSeconds(3));
         }
