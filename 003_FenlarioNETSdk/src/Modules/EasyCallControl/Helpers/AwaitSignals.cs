@@ -48,7 +48,7 @@ internal class AwaitSignals
                .Timeout(TimeSpan.FromMilliseconds(1000))
                .Catch<Unit, Exception>(_ =>
                 {
-                    var s = string.Join(", ", signalList.Select((type, value) => $"{type}: {value}").ToArray());
+                    var s = string.Join(", ", signalList.Select(signal => $"{signal.Type}: {signal.Value}").ToArray());
                     logger.Write("Missing signals for " + s + ". State recovered.");
                     return Return(Unit.Default);
                 })
