@@ -182,13 +182,17 @@ public class FenlarioCallsTests(StandInHost host)
         await host.UntilShows("b", "ring", "1");
         Assert.Equal(("sdk", "sdk"), (host.Shows("a", "callLock"), host.Shows("b", "callLock")));
 
+        // The SDK tears an unplugged headset's control down itself; UninitFenlario must still reach the other one.
+        host.Control("unplug a");
+        await StandInHost.Until(() => host.Removed.Contains(id));
+        var logged = host.Log.Count;
         FenlarioCalls.UninitFenlario();
 
-        await host.UntilShows("a", "callLock", "none");
         await host.UntilShows("b", "callLock", "none");
+        await Task.Delay(200);
+        Assert.DoesNotContain(host.Log.Skip(logged), line => line.Contains("Exception"));
 
         // New controls for the other tests: connect the headsets again.
-        host.Control("unplug a");
         host.Control("link down");
         await StandInHost.Until(() => host.Removed.Contains(id) && host.Removed.Contains(idB));
         host.Control("plug a");

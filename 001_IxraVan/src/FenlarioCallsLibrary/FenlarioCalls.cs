@@ -396,8 +396,8 @@ namespace FenlarioCallsLibrary
             fenlarioSdk.DeviceRemoved.Subscribe(device =>
             {
                 int deviceId;
-                // Only devices that were given an id are found here; their id, serial and state
-                // entries are cleared before the host is told the id.
+                // Only devices that were given an id are found here; their id, serial, state and
+                // control entries are cleared before the host is told the id.
                 if (connectedDevicesBySN.TryGetValue(device.SerialNumber, out deviceId))
                 {
                     IDevice d;
@@ -406,6 +406,8 @@ namespace FenlarioCallsLibrary
                     connectedDevicesBySN.TryRemove(device.SerialNumber, out s);
                     EccState e;
                     connectedDevicesStates.TryRemove(deviceId, out e);
+                    IMultiCallControl c;
+                    easyCallControls.TryRemove(deviceId, out c);
 
                     // Only supported devices reach the host's removed callback, matching the ones
                     // announced through the attached callback.
