@@ -7,6 +7,7 @@
  *   press a|b hook|mute|flash|reject    a button on a headset (hook toggles between off-hook and on-hook)
  *   link up|down                        the dongle's wireless link to headset B
  *   lock a|b|dongle other|free          another application takes or frees the call lock of that transport
+ *   softphones a|b <n> [<n>...]         the softphones a headset offers (numbers as in GNP); it prefers the first
  *   suspend | resume                    the PC's power mode
  *   focus on|off                        whether the softphone is in focus
  *   exit                                the connector dies

@@ -149,6 +149,12 @@ internal sealed class Simulation
                 ("link", 2) when words[1] is "up" or "down" => Link(words[1] == "up"),
                 ("lock", 3) when transports.ContainsKey(words[1]) && words[2] is "other" or "free" =>
                     Done(() => transports[words[1]].CallLock = words[2] == "other" ? "other" : null),
+                ("softphones", > 2) when words[1] is "a" or "b" && words.Skip(2).All(n => byte.TryParse(n, out _)) => Done(() =>
+                {
+                    var headset = transports[words[1]].Root;
+                    headset.AvailableSoftphones = words.Skip(2).Select(byte.Parse).ToArray();
+                    headset.PreferredSoftphone = headset.AvailableSoftphones[0];
+                }),
                 ("suspend" or "resume", 1) => Done(() => send(new EventPowerModeChange { PowerMode = words[0] == "suspend" ? PowerMode.Suspend : PowerMode.Resume })),
                 ("focus", 2) when words[1] is "on" or "off" => Done(() => send(new EventSoftphoneInFocus { InFocus = words[1] == "on" })),
                 ("exit", 1) => Done(() => Environment.Exit(1)),

@@ -69,6 +69,16 @@ public class CallControlTests
     }
 
     [Fact]
+    public async Task WirelessHeadsetKeepsItsSoftphoneWhenItOffersNoneForGnTelephony()
+    {
+        using var sdk = await StandInSdk.Start();
+        sdk.Control("softphones b 8 0");
+
+        await new CallControlFactory(sdk.Api).CreateCallControl(sdk.Device("SIMB0002"));
+        Assert.Equal("8", sdk.Show("b")["softphone"]);
+    }
+
+    [Fact]
     public async Task DeviceWithoutCallControlIsRefused()
     {
         using var sdk = await StandInSdk.Start();

@@ -2,6 +2,7 @@ using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using Fenlario.NET.Sdk.Core;
 using Fenlario.NET.Sdk.Modules.EasyCallControl;
+using Fenlario.NET.Sdk.Modules.EasyCallControl.Commands;
 using Fenlario.NET.Sdk.Modules.EasyCallControl.Types;
 
 namespace Fenlario.NET.Sdk.Tests;
@@ -147,5 +148,15 @@ public class SingleCallControlTests
 
         Assert.Equal([false], active);
         Assert.Equal("other", sdk.Show("a")["callLock"]);
+        await Assert.ThrowsAsync<SdkUsageException>(() => call.SignalIncomingCall(10000).WaitAsync(StandInSdk.Patience));
+    }
+
+    [Fact]
+    public async Task CommandQueueGoesOnAfterACommandFailsWithAnyException()
+    {
+        var queue = new CommandQueue(new TeardownHandler(null!, null!, NullLogger.Instance));
+
+        await Assert.ThrowsAsync<InvalidOperationException>(() => queue.PushToQueue(() => Task.FromException(new InvalidOperationException())));
+        await queue.PushToQueue(() => Task.Run(() => { })).WaitAsync(StandInSdk.Patience);
     }
 }

@@ -62,7 +62,7 @@ namespace Fenlario.NET.Sdk.Core
 
         public override string ToString()
         {
-            var str = $"{{ (Id: {Id}), (Device.Id: {this.Device.Id}), (Type: {Type})";
+            var str = $"{{ (Id: {Id}), (Device.Id: {this.Device?.Id}), (Type: {Type})";
 
             if (ParentConnection != null)
                 str += $", (ParentConnection: {ParentConnection})";

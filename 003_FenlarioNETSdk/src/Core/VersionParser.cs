@@ -8,7 +8,7 @@ namespace Fenlario.NET.Sdk.Core
     {
         public NuGet.Versioning.SemanticVersion Parse(string versionString)
         {
-            var parts = versionString.Split('-');
+            var parts = versionString.Split(new[] { '-' }, 2);
             var nugetVersionString = string.Join(".", parts[0].Split('.').Take(3));
             
             versionString = nugetVersionString;

@@ -49,7 +49,14 @@ namespace Fenlario.NET.Sdk.DeviceConnection
         }
 
         public void Dispose() {
-            deviceConnectorProcess.Kill();
+            try
+            {
+                deviceConnectorProcess.Kill();
+            }
+            catch (InvalidOperationException)
+            {
+                // Never started, or already exited: there is nothing to kill.
+            }
             deviceConnectorProcess.Dispose();            
         }
     }

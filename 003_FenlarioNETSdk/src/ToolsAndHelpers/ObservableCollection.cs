@@ -10,6 +10,7 @@ namespace Fenlario.NET.Sdk.ToolsAndHelpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Fenlario.NET.Sdk.Core;
@@ -43,6 +44,11 @@ internal sealed class ObservableCollection<T> : IObservableCollection<T>
     private readonly IDisposable removedSubscription;
 
     /// <summary>
+    /// The subscriptions to the added items' disconnect notifications.
+    /// </summary>
+    private readonly CompositeDisposable itemSubscriptions = new CompositeDisposable();
+
+    /// <summary>
     /// Initializes a new instance of the <see cref="ObservableCollection{T}" /> class.
     /// </summary>
     /// <param name="newItems">A new list of items.</param>
@@ -74,7 +80,7 @@ internal sealed class ObservableCollection<T> : IObservableCollection<T>
         // when nothing outside has subscribed.
         this.addedSubscription = this.ItemAdded
             .Subscribe(
-                newItem => newItem.OnDisconnect
+                newItem => this.itemSubscriptions.Add(newItem.OnDisconnect
                     .Take(1)
                     .Select(_ => this.RemoveItem(newItem))
                     .Catch((Exception ex) =>
@@ -84,7 +90,7 @@ internal sealed class ObservableCollection<T> : IObservableCollection<T>
                         // emits nothing to ItemRemoved.
                         return Observable.Empty<T>();
                     })
-                    .Subscribe(removed => this.remove.OnNext(removed)),
+                    .Subscribe(removed => this.remove.OnNext(removed))),
                 Noop.Param,
                 () =>
                 {
@@ -155,6 +161,7 @@ internal sealed class ObservableCollection<T> : IObservableCollection<T>
         // subjects before they are disposed.
         this.addedSubscription.Dispose();
         this.removedSubscription.Dispose();
+        this.itemSubscriptions.Dispose();
         this.items.Dispose();
         this.remove.Dispose();
     }

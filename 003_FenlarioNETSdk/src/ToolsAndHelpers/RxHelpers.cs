@@ -36,7 +36,7 @@ internal static class RxHelpers
 
     public static IObservable<T> RemapError<T, TException>(this IObservable<T> source, FenlarioException ex) where TException : Exception
     {
-        return source.Catch(Observable.Throw<T>(ex));
+        return source.Catch<T, TException>(_ => Observable.Throw<T>(ex));
     }
 
     public static IObservable<T> RemapError<T, TException>(this IObservable<T> source, Func<TException, FenlarioException> exceptionFactory) where TException : Exception

@@ -46,7 +46,7 @@ namespace Fenlario.NET.Sdk.Modules.CallControl
             var fullKey = config.PartnerKey + config.AppId;
             var softphoneId = GuidUtility.Create(GuidUtility.IsoOidNamespace, fullKey);
 
-            var appName = config.AppName ?? config.AppId;
+            var appName = string.IsNullOrEmpty(config.AppName) ? config.AppId : config.AppName;
             if (string.IsNullOrEmpty(config.AppName))
             {
                 logger.Write("AppName missing in Config. Falling back to use AppId as AppName.", LogLevel.Warning);

@@ -77,7 +77,7 @@ namespace Fenlario.NET.Sdk.Modules.CallControl.DeviceInit
         {
             var available = await gnpChannel.Read(IdentSubcommand.AvailableSoftphones)
                 .Deserialize(bytes => SoftphoneCollection.Parse(bytes));
-            return available.FirstOrDefault(x => HidStateBySoftphone[x] == desiredState);
+            return available.First(x => HidStateBySoftphone[x] == desiredState);
         }
     }
 }

@@ -37,10 +37,7 @@ internal class CommandQueue
                          }
                          catch (Exception ex)
                          {
-                             if (ex is FenlarioException fenlarioException)
-                                 item.OnCommandFail(fenlarioException);
-                             else
-                                 throw;
+                             item.OnCommandFail(ex);
                          }
                      }))
              .Concat()
@@ -78,6 +75,6 @@ internal class CommandQueue
     {
         public Func<Task> Command { get; init; } = default!;
         public Action OnCommandComplete { get; init; } = default!;
-        public Action<FenlarioException> OnCommandFail { get; init; } = default!;
+        public Action<Exception> OnCommandFail { get; init; } = default!;
     }
 }

@@ -62,10 +62,8 @@ namespace Fenlario.NET.Sdk.Modules.EasyCallControl.Commands
                     () => { promise.TrySetResult(false); }
                 );
             });
-            if ( qTask.IsFaulted )
-            {
-                promise.SetException(qTask.Exception.InnerException);
-            }
+            qTask.ContinueWith(t => promise.TrySetException(t.Exception.InnerException),
+                TaskContinuationOptions.OnlyOnFaulted);
 
             return promise.Task;
         }
