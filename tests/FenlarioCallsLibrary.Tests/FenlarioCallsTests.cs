@@ -47,6 +47,24 @@ public class FenlarioCallsTests(StandInHost host)
     }
 
     [Fact]
+    public async Task HeadsetWhoseControlCannotBeMadeIsNotAnnouncedUntilItCanBe()
+    {
+        var idB = host.IdOf(HeadsetB);
+        host.Control("link down");
+        await StandInHost.Until(() => host.Removed.Contains(idB));
+        // B comes back preferring a softphone that the SDK doesn't know, so its control can't be made.
+        host.Control("softphones b 13");
+        host.Control("link up");
+        await StandInHost.Until(() => host.Log.Any(line => line.Contains("KeyNotFoundException")));
+        Assert.Equal(idB, host.IdOf(HeadsetB));
+
+        host.Control("softphones b 0 10 7");
+        host.Control("link down");
+        host.Control("link up");
+        await StandInHost.Until(() => host.IdOf(HeadsetB) > idB);
+    }
+
+    [Fact]
     public async Task RingingRingsTheHeadsetAndRejectsTheCallWhenTurnedOff()
     {
         var id = host.IdOf(HeadsetA);

@@ -341,8 +341,17 @@ namespace FenlarioCallsLibrary
                 connectedDevicesStates.TryAdd(deviceId, CurrentEccState);
 
                 WriteLog("Setting up Easy Call Control for device: " + device.Name);
-                // Awaited, so the control is stored before the host hears of the device.
-                await SetupEcc(device, null, deviceId);
+                // Awaited, so the control is stored before the host hears of the device. A headset whose
+                // control can't be made, or that is removed meanwhile, is logged and never announced.
+                try
+                {
+                    await SetupEcc(device, null, deviceId);
+                }
+                catch (Exception e)
+                {
+                    WriteLog(e.ToString());
+                    return;
+                }
                 
                 // Read once here for the ConnectionRemoved handler, now that SetupEcc has stored it.
                 IMultiCallControl easyCallControl = getEasyCallControl(deviceId);
@@ -409,8 +418,8 @@ namespace FenlarioCallsLibrary
                     IMultiCallControl c;
                     easyCallControls.TryRemove(deviceId, out c);
 
-                    // Only supported devices reach the host's removed callback, matching the ones
-                    // announced through the attached callback.
+                    // Only supported devices reach the host's removed callback: the ones announced
+                    // through the attached callback, and any whose control could not be made.
                     fenlario_event_device_removed_callback(null, deviceId);
                 }
                 else

@@ -19,14 +19,14 @@ namespace IxraVan
                 if (size.Width > width || size.Height > height)
                 {
                     double ratio = (double)size.Width / (double)size.Height;
-                    if (size.Width > size.Height)
+                    if (ratio > (double)width / (double)height)
                     {
-                        //landscape so reduce height
+                        //wider than the bounds so reduce height
                         height = (int)((double)width / ratio);
                     }
                     else
                     {
-                        //portrait so reduce width
+                        //taller than the bounds so reduce width
                         width = (int)((double)height * ratio);
                     }
                 }

@@ -14,8 +14,8 @@ namespace IxraVan
 
         private async Task<string> doGetLocation(GoogleGeoArgs args)
         {
-            // A new HttpClient is created per call and not disposed.
-            System.Net.Http.HttpClient httpClient = new System.Net.Http.HttpClient();
+            // A new HttpClient is created per call and disposed with its response when the call ends.
+            using System.Net.Http.HttpClient httpClient = new System.Net.Http.HttpClient();
             string data = JsonConvert.SerializeObject(args, settings);
 
             var content = new System.Net.Http.StringContent(data, Encoding.UTF8, "application/json");
@@ -27,7 +27,7 @@ namespace IxraVan
             {
                 // The body is returned whatever the HTTP status, so an error response reaches the
                 // deserializer and usually fails there, falling to the invalid result.
-                var response = await httpClient.PostAsync(new Uri(uri), content);
+                using var response = await httpClient.PostAsync(new Uri(uri), content);
                 var str = await response.Content.ReadAsStringAsync();
                 
                 return str;

@@ -134,10 +134,10 @@ namespace IxraVan
                         // A match is skipped when its start index falls inside any URL match.
                         if (urlMatches.Cast<Match>().Where(item => item.Index <= match.Index && item.Index + item.Length > match.Index).FirstOrDefault() == null)
                         {
-                            // A match is also skipped when its start falls inside a match already
-                            // accepted. For example, ":-1:" is accepted by "named" as "-1", and
-                            // the thumbsdown match at the same index is then dropped.
-                            if (matches.Where(item => item.index <= match.Index && item.index + item.length > match.Index).FirstOrDefault() == null)
+                            // A match is also skipped when it overlaps a match already accepted.
+                            // For example, ":-1:" is accepted by "named" as "-1", and the
+                            // thumbsdown match at the same index is then dropped.
+                            if (matches.Where(item => item.index < match.Index + match.Length && item.index + item.length > match.Index).FirstOrDefault() == null)
                             {
                                 matches.Add(new EmojiMatch(match.Index, match.Length, patternName));
                             }

@@ -688,9 +688,9 @@ namespace IxraVan
         {
             /// look first in HKLM so that if it is set via GPO we
             /// override the value in HKCU
-            var v = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64)
-                ?.OpenSubKey(REGISTRY_KEY)
-                ?.GetValue(keyName);
+            using var machine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+            using var machine64Key = machine64?.OpenSubKey(REGISTRY_KEY);
+            var v = machine64Key?.GetValue(keyName);
             if (v != null)
             {
                 return v;
@@ -698,9 +698,9 @@ namespace IxraVan
 
             // The 32-bit view is checked separately because a value written through that view can
             // sit under the redirected node, which the 64-bit view does not show.
-            v = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32)
-                ?.OpenSubKey(REGISTRY_KEY)
-                ?.GetValue(keyName);
+            using var machine32 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+            using var machine32Key = machine32?.OpenSubKey(REGISTRY_KEY);
+            v = machine32Key?.GetValue(keyName);
 
             if (v != null)
             {
@@ -708,8 +708,8 @@ namespace IxraVan
             }
 
             /// Then look in HKCU
-            return Registry.CurrentUser.OpenSubKey(REGISTRY_KEY)
-                ?.GetValue(keyName);
+            using var userKey = Registry.CurrentUser.OpenSubKey(REGISTRY_KEY);
+            return userKey?.GetValue(keyName);
         }
 
 
