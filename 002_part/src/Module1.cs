@@ -47,15 +47,15 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool emy(@base.AtomicRefCount* self)
+    internal unsafe static bool Decrement(@base.AtomicRefCount* self)
     {
-        return (iib((std.ka*)self, -1, std.memory_order.memory_order_acq_rel) == 1) ? false : true;
+        return iib((std.ka*)self, -1, std.memory_order.memory_order_acq_rel) != 1;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool enp(CefRefCount* self)
+    internal unsafe static bool HasAtLeastOneRef(CefRefCount* self)
     {
-        return ((iic((std.kb*)self, std.memory_order.memory_order_acquire) == 0) ? true : false) ? false : true;
+        return iic((std.kb*)self, std.memory_order.memory_order_acquire) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
