@@ -10,7 +10,7 @@ internal partial class Module1
     {
     }
 
-    internal unsafe static int emw(void* _Destination, ulong _DestinationSize, void* _Source, ulong _SourceSize)
+    internal unsafe static int memmove_s(void* _Destination, ulong _DestinationSize, void* _Source, ulong _SourceSize)
     {
         if (_SourceSize == 0ul)
         {
@@ -409,13 +409,13 @@ internal partial class Module1
         return self;
     }
 
-    internal static void erf()
+    internal static void AtlThrowLastWin32()
     {
         uint lastError = GetLastError();
-        ere((int)(((int)lastError > 0) ? ((lastError & 0xFFFF) | 0x80070000) : lastError));
+        AtlThrow((int)(((int)lastError > 0) ? ((lastError & 0xFFFF) | 0x80070000) : lastError));
     }
 
-    internal static int erg(int nError)
+    internal static int AtlCrtErrorCheck(int nError)
     {
         switch (nError)
         {
@@ -423,18 +423,18 @@ internal partial class Module1
             case 80:
                 return nError;
             case 12:
-                ere(-2147024882);
+                AtlThrow(-2147024882);
                 return nError;
             case 22:
             case 34:
                 break;
             default:
-                ere(-2147467259);
+                AtlThrow(-2147467259);
                 break;
         }
 
-        ere(-2147024809);
-        ere(-2147024882);
+        AtlThrow(-2147024809);
+        AtlThrow(-2147024882);
         return nError;
     }
 
@@ -442,10 +442,10 @@ internal partial class Module1
     {
     }
 
-    internal unsafe static int eri(ATL.CComCriticalSection* self)
+    internal unsafe static int Init(ATL.CComCriticalSection* self)
     {
         int result = 0;
-        if (ihp((_RTL_CRITICAL_SECTION*)self, 0u, 0u) == 0)
+        if (InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)self, 0u, 0u) == 0)
         {
             uint lastError = GetLastError();
             result = (int)(((int)lastError > 0) ? ((lastError & 0xFFFF) | 0x80070000) : lastError);
@@ -454,7 +454,7 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static ATL.ATLSTRINGRESOURCEIMAGE* erk(HINSTANCE__* hInstance, uint id)
+    internal unsafe static ATL.ATLSTRINGRESOURCEIMAGE* AtlGetStringResourceImage(HINSTANCE__* hInstance, uint id)
     {
         HRSRC__* resource = FindResourceW(hInstance, (ulong)(ushort)((id >> 4) + 1), 6L);
         if (resource == null)
@@ -462,7 +462,7 @@ internal partial class Module1
             return null;
         }
 
-        return erj(hInstance, resource, id);
+        return AtlGetStringResourceImage(hInstance, resource, id);
     }
 
     internal unsafe static void erm(ATL.CComBSTR* self)
@@ -746,11 +746,11 @@ internal partial class Module1
         return self;
     }
 
-    internal unsafe static int fab(ATL.gx* self, char* psz)
+    internal unsafe static int CompareNoCase(ATL.gx* self, char* psz)
     {
         if (psz == null)
         {
-            ere(-2147467259);
+            AtlThrow(-2147467259);
         }
 
         return _wcsicmp(*(long*)self, psz);
