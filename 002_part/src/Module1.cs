@@ -59,7 +59,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool enr(CefCommandHandler* self, ev* browser, int command_id, cef_window_open_disposition_t disposition)
+    internal unsafe static bool OnChromeCommand(CefCommandHandler* self, ev* browser, int command_id, cef_window_open_disposition_t disposition)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -95,18 +95,18 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool enu(CefCommandHandler* self, cef_chrome_page_action_icon_type_t icon_type)
+    internal unsafe static bool IsChromePageActionIconVisible(CefCommandHandler* self, cef_chrome_page_action_icon_type_t icon_type)
     {
         return true;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool env(CefCommandHandler* self, cef_chrome_toolbar_button_type_t button_type)
+    internal unsafe static bool IsChromeToolbarButtonVisible(CefCommandHandler* self, cef_chrome_toolbar_button_type_t button_type)
     {
         return true;
     }
 
-    internal unsafe static void eoe(CefDisplayHandler* self, ev* browser, eu* title)
+    internal unsafe static void OnTitleChange(CefDisplayHandler* self, ev* browser, eu* title)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -115,7 +115,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void eof(CefDisplayHandler* self, ev* browser, std.ol* icon_urls)
+    internal unsafe static void OnFaviconURLChange(CefDisplayHandler* self, ev* browser, std.ol* icon_urls)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -124,7 +124,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void eog(CefDisplayHandler* self, ev* browser, [MarshalAs(UnmanagedType.U1)] bool fullscreen)
+    internal unsafe static void OnFullscreenModeChange(CefDisplayHandler* self, ev* browser, [MarshalAs(UnmanagedType.U1)] bool fullscreen)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -134,7 +134,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool eoh(CefDisplayHandler* self, ev* browser, eu* text)
+    internal unsafe static bool OnTooltip(CefDisplayHandler* self, ev* browser, eu* text)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -145,7 +145,7 @@ internal partial class Module1
         return false;
     }
 
-    internal unsafe static void eoi(CefDisplayHandler* self, ev* browser, eu* value)
+    internal unsafe static void OnStatusMessage(CefDisplayHandler* self, ev* browser, eu* value)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -155,61 +155,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool eoj(CefDisplayHandler* self, ev* browser, cef_log_severity_t level, eu* message, eu* source, int line)
-    {
-        ulong num = (ulong)(*(long*)browser);
-        if (num != 0L)
-        {
-            fet(num);
-        }
-
-        return false;
-    }
-
-    [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool eok(CefDisplayHandler* self, ev* browser, CefSize* new_size)
-    {
-        ulong num = (ulong)(*(long*)browser);
-        if (num != 0L)
-        {
-            fet(num);
-        }
-
-        return false;
-    }
-
-    internal unsafe static void eol(CefDisplayHandler* self, ev* browser, double progress)
-    {
-        ulong num = (ulong)(*(long*)browser);
-        if (num != 0L)
-        {
-            fet(num);
-        }
-    }
-
-    [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool eom(CefDisplayHandler* self, ev* browser, HICON__* cursor, cef_cursor_type_t type, CefCursorInfo* custom_cursor_info)
-    {
-        ulong num = (ulong)(*(long*)browser);
-        if (num != 0L)
-        {
-            fet(num);
-        }
-
-        return false;
-    }
-
-    internal unsafe static void eon(CefDisplayHandler* self, ev* browser, [MarshalAs(UnmanagedType.U1)] bool has_video_access, [MarshalAs(UnmanagedType.U1)] bool has_audio_access)
-    {
-        ulong num = (ulong)(*(long*)browser);
-        if (num != 0L)
-        {
-            fet(num);
-        }
-    }
-
-    [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool eoo(CefDisplayHandler* self, ev* browser, CefRect* new_bounds)
+    internal unsafe static bool OnConsoleMessage(CefDisplayHandler* self, ev* browser, cef_log_severity_t level, eu* message, eu* source, int line)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -221,7 +167,49 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool eop(CefDisplayHandler* self, ev* browser, CefRect* rect)
+    internal unsafe static bool OnAutoResize(CefDisplayHandler* self, ev* browser, CefSize* new_size)
+    {
+        ulong num = (ulong)(*(long*)browser);
+        if (num != 0L)
+        {
+            fet(num);
+        }
+
+        return false;
+    }
+
+    internal unsafe static void OnLoadingProgressChange(CefDisplayHandler* self, ev* browser, double progress)
+    {
+        ulong num = (ulong)(*(long*)browser);
+        if (num != 0L)
+        {
+            fet(num);
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool OnCursorChange(CefDisplayHandler* self, ev* browser, HICON__* cursor, cef_cursor_type_t type, CefCursorInfo* custom_cursor_info)
+    {
+        ulong num = (ulong)(*(long*)browser);
+        if (num != 0L)
+        {
+            fet(num);
+        }
+
+        return false;
+    }
+
+    internal unsafe static void OnMediaAccessChange(CefDisplayHandler* self, ev* browser, [MarshalAs(UnmanagedType.U1)] bool has_video_access, [MarshalAs(UnmanagedType.U1)] bool has_audio_access)
+    {
+        ulong num = (ulong)(*(long*)browser);
+        if (num != 0L)
+        {
+            fet(num);
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool OnContentsBoundsChange(CefDisplayHandler* self, ev* browser, CefRect* new_bounds)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -233,7 +221,19 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool eoq(CefDownloadHandler* self, ev* browser, eu* url, eu* request_method)
+    internal unsafe static bool GetRootWindowScreenRect(CefDisplayHandler* self, ev* browser, CefRect* rect)
+    {
+        ulong num = (ulong)(*(long*)browser);
+        if (num != 0L)
+        {
+            fet(num);
+        }
+
+        return false;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool CanDownload(CefDownloadHandler* self, ev* browser, eu* url, eu* request_method)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -245,7 +245,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool eot(CefKeyboardHandler* self, ev* browser, fe* @event, tagMSG* os_event, bool* is_keyboard_shortcut)
+    internal unsafe static bool OnPreKeyEvent(CefKeyboardHandler* self, ev* browser, fe* @event, tagMSG* os_event, bool* is_keyboard_shortcut)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -257,7 +257,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool eou(CefKeyboardHandler* self, ev* browser, fe* @event, tagMSG* os_event)
+    internal unsafe static bool OnKeyEvent(CefKeyboardHandler* self, ev* browser, fe* @event, tagMSG* os_event)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -268,7 +268,7 @@ internal partial class Module1
         return false;
     }
 
-    internal unsafe static void eow(CefLifeSpanHandler* self, ev* browser, int popup_id)
+    internal unsafe static void OnBeforePopupAborted(CefLifeSpanHandler* self, ev* browser, int popup_id)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -277,7 +277,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void eox(CefLifeSpanHandler* self, ev* browser, CefWindowInfo* windowInfo, ff* client, fg* settings, fh* extra_info, bool* use_default_window)
+    internal unsafe static void OnBeforeDevToolsPopup(CefLifeSpanHandler* self, ev* browser, CefWindowInfo* windowInfo, ff* client, fg* settings, fh* extra_info, bool* use_default_window)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -296,7 +296,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool eoz(CefLifeSpanHandler* self, ev* browser)
+    internal unsafe static bool DoClose(CefLifeSpanHandler* self, ev* browser)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -316,7 +316,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void epb(CefLoadHandler* self, ev* browser, [MarshalAs(UnmanagedType.U1)] bool isLoading, [MarshalAs(UnmanagedType.U1)] bool canGoBack, [MarshalAs(UnmanagedType.U1)] bool canGoForward)
+    internal unsafe static void OnLoadingStateChange(CefLoadHandler* self, ev* browser, [MarshalAs(UnmanagedType.U1)] bool isLoading, [MarshalAs(UnmanagedType.U1)] bool canGoBack, [MarshalAs(UnmanagedType.U1)] bool canGoForward)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -325,7 +325,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void eph(CefPermissionHandler* self, ev* browser, ulong prompt_id, cef_permission_request_result_t result)
+    internal unsafe static void OnDismissPermissionPrompt(CefPermissionHandler* self, ev* browser, ulong prompt_id, cef_permission_request_result_t result)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -352,7 +352,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void epz(CefRequestHandler* self, ev* browser, cef_termination_status_t status, int error_code, eu* error_string)
+    internal unsafe static void OnRenderProcessTerminated(CefRequestHandler* self, ev* browser, cef_termination_status_t status, int error_code, eu* error_string)
     {
         ulong num = (ulong)(*(long*)browser);
         if (num != 0L)
@@ -370,7 +370,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void equ(CefBrowserProcessHandler* self, cef_preferences_type_t type, CefPreferenceRegistrar* registrar)
+    internal unsafe static void OnRegisterCustomPreferences(CefBrowserProcessHandler* self, cef_preferences_type_t type, CefPreferenceRegistrar* registrar)
     {
     }
 
@@ -378,7 +378,7 @@ internal partial class Module1
     {
     }
 
-    internal unsafe static void eqw(CefBrowserProcessHandler* self, gp* command_line)
+    internal unsafe static void OnBeforeChildProcessLaunch(CefBrowserProcessHandler* self, gp* command_line)
     {
         ulong num = (ulong)(*(long*)command_line);
         if (num != 0L)
@@ -388,7 +388,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool eqx(CefBrowserProcessHandler* self, gp* command_line, eu* current_directory)
+    internal unsafe static bool OnAlreadyRunningAppRelaunch(CefBrowserProcessHandler* self, gp* command_line, eu* current_directory)
     {
         ulong num = (ulong)(*(long*)command_line);
         if (num != 0L)
@@ -399,7 +399,7 @@ internal partial class Module1
         return false;
     }
 
-    internal unsafe static void eqy(CefBrowserProcessHandler* self, long delay_ms)
+    internal unsafe static void OnScheduleMessagePumpWork(CefBrowserProcessHandler* self, long delay_ms)
     {
     }
 
@@ -515,13 +515,13 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool etk(BrowserProcessHandler* self, cef_chrome_page_action_icon_type_t icon_type)
+    internal unsafe static bool IsChromePageActionIconVisible(BrowserProcessHandler* self, cef_chrome_page_action_icon_type_t icon_type)
     {
         return true;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool etl(BrowserProcessHandler* self, cef_chrome_toolbar_button_type_t button_type)
+    internal unsafe static bool IsChromeToolbarButtonVisible(BrowserProcessHandler* self, cef_chrome_toolbar_button_type_t button_type)
     {
         return false;
     }
