@@ -712,28 +712,28 @@ internal partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal unsafe static IxraVan.Preferences ezq(im* self)
+    internal unsafe static IxraVan.Preferences GetTarget(im* self)
     {
         return (IxraVan.Preferences)((GCHandle)(new IntPtr(*(long*)self))).Target;
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal unsafe static void ezr(im* self)
+    internal unsafe static void FreeRoot(im* self)
     {
         ((GCHandle)new IntPtr(*(long*)self)).Free();
         *(long*)self = 0L;
     }
 
     [SecuritySafeCritical]
-    internal unsafe static object ezs(hh* self)
+    internal unsafe static object GetTarget(hh* self)
     {
         return ((GCHandle)new IntPtr(*(long*)self)).Target;
     }
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal unsafe static void ezt(hh* self)
+    internal unsafe static void FreeRoot(hh* self)
     {
         ((GCHandle)new IntPtr(*(long*)self)).Free();
         *(long*)self = 0L;
