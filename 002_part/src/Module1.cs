@@ -646,12 +646,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static WebRtcInternalsClient* eze(hc* self)
+    internal unsafe static WebRtcInternalsClient* GetWebRtcInternalsClient(hc* self)
     {
         return (WebRtcInternalsClient*)(*(long*)self);
     }
 
-    internal unsafe static void ezf(hc* self)
+    internal unsafe static void ReleaseWebRtcInternalsClient(hc* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -761,12 +761,12 @@ internal partial class Module1
         erw(*(long*)self - 24);
     }
 
-    internal unsafe static CefMessageRouterBrowserSide* fak(hb* self)
+    internal unsafe static CefMessageRouterBrowserSide* GetMessageRouter(hb* self)
     {
         return (CefMessageRouterBrowserSide*)(*(long*)self);
     }
 
-    internal unsafe static void fal(hb* self)
+    internal unsafe static void ReleaseMessageRouter(hb* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -775,12 +775,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefMessageRouterBrowserSide.Callback* fan(gr* self)
+    internal unsafe static CefMessageRouterBrowserSide.Callback* GetMessageRouterCallback(gr* self)
     {
         return (CefMessageRouterBrowserSide.Callback*)(*(long*)self);
     }
 
-    internal unsafe static void fap(gp* self)
+    internal unsafe static void ReleaseCommandLine(gp* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -987,7 +987,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void fbn(fq* self)
+    internal unsafe static void ReleaseResourceRequestHandler(fq* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1052,12 +1052,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefPermissionPromptCallback* fbt(fj* self)
+    internal unsafe static CefPermissionPromptCallback* GetPermissionPromptCallback(fj* self)
     {
         return (CefPermissionPromptCallback*)(*(long*)self);
     }
 
-    internal unsafe static void fbu(fj* self)
+    internal unsafe static void ReleasePermissionPromptCallback(fj* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1066,12 +1066,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefMediaAccessCallback* fbv(fi* self)
+    internal unsafe static CefMediaAccessCallback* GetMediaAccessCallback(fi* self)
     {
         return (CefMediaAccessCallback*)(*(long*)self);
     }
 
-    internal unsafe static void fbw(fi* self)
+    internal unsafe static void ReleaseMediaAccessCallback(fi* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1080,12 +1080,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefDownloadItemCallback* fbx(fd* self)
+    internal unsafe static CefDownloadItemCallback* GetDownloadItemCallback(fd* self)
     {
         return (CefDownloadItemCallback*)(*(long*)self);
     }
 
-    internal unsafe static void fby(fd* self)
+    internal unsafe static void ReleaseDownloadItemCallback(fd* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1094,12 +1094,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefBeforeDownloadCallback* fbz(fc* self)
+    internal unsafe static CefBeforeDownloadCallback* GetBeforeDownloadCallback(fc* self)
     {
         return (CefBeforeDownloadCallback*)(*(long*)self);
     }
 
-    internal unsafe static void fca(fc* self)
+    internal unsafe static void ReleaseBeforeDownloadCallback(fc* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1108,12 +1108,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefDownloadItem* fcb(fb* self)
+    internal unsafe static CefDownloadItem* GetDownloadItem(fb* self)
     {
         return (CefDownloadItem*)(*(long*)self);
     }
 
-    internal unsafe static void fcc(fb* self)
+    internal unsafe static void ReleaseDownloadItem(fb* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1149,12 +1149,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefMenuModel* fcg(ey* self)
+    internal unsafe static CefMenuModel* GetMenuModel(ey* self)
     {
         return (CefMenuModel*)(*(long*)self);
     }
 
-    internal unsafe static void fch(ey* self)
+    internal unsafe static void ReleaseMenuModel(ey* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1163,7 +1163,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void fci(ff* self)
+    internal unsafe static void ReleaseClient(ff* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1172,12 +1172,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefBrowserHost* fcj(jd* self)
+    internal unsafe static CefBrowserHost* GetBrowserHost(jd* self)
     {
         return (CefBrowserHost*)(*(long*)self);
     }
 
-    internal unsafe static void fck(jd* self)
+    internal unsafe static void ReleaseBrowserHost(jd* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1195,7 +1195,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void fcm(go* self)
+    internal unsafe static void ReleaseRequestContext(go* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1204,12 +1204,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefCookieManager* fcn(je* self)
+    internal unsafe static CefCookieManager* GetCookieManager(je* self)
     {
         return (CefCookieManager*)(*(long*)self);
     }
 
-    internal unsafe static void fco(je* self)
+    internal unsafe static void ReleaseCookieManager(je* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1218,12 +1218,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefFrame* fcp(ew* self)
+    internal unsafe static CefFrame* GetFrame(ew* self)
     {
         return (CefFrame*)(*(long*)self);
     }
 
-    internal unsafe static void fcq(ew* self)
+    internal unsafe static void ReleaseFrame(ew* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1232,12 +1232,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefRequest* fcr(fl* self)
+    internal unsafe static CefRequest* GetRequest(fl* self)
     {
         return (CefRequest*)(*(long*)self);
     }
 
-    internal unsafe static void fcs(fl* self)
+    internal unsafe static void ReleaseRequest(fl* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1246,12 +1246,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefProcessMessage* fct(gn* self)
+    internal unsafe static CefProcessMessage* GetProcessMessage(gn* self)
     {
         return (CefProcessMessage*)(*(long*)self);
     }
 
-    internal unsafe static void fcu(gn* self)
+    internal unsafe static void ReleaseProcessMessage(gn* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1272,12 +1272,12 @@ internal partial class Module1
         return self;
     }
 
-    internal unsafe static CefListValue* fcw(hf* self)
+    internal unsafe static CefListValue* GetListValue(hf* self)
     {
         return (CefListValue*)(*(long*)self);
     }
 
-    internal unsafe static void fcx(hf* self)
+    internal unsafe static void ReleaseListValue(hf* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1298,7 +1298,7 @@ internal partial class Module1
         return self;
     }
 
-    internal unsafe static void fcz(fh* self)
+    internal unsafe static void ReleaseDictionaryValue(fh* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
@@ -1307,12 +1307,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static CefBrowser* fda(ev* self)
+    internal unsafe static CefBrowser* GetBrowser(ev* self)
     {
         return (CefBrowser*)(*(long*)self);
     }
 
-    internal unsafe static void fdb(ev* self)
+    internal unsafe static void ReleaseBrowser(ev* self)
     {
         ulong num = (ulong)(*(long*)self);
         if (num != 0L)
