@@ -641,7 +641,7 @@ internal partial class Module1
 
     internal static unsafe void EnsureTranslations()
     {
-        if (ejc == null)
+        if (translationsInstance == null)
         {
             Translations* memory = (Translations*)@new(8ul);
             bool constructed = false;
@@ -658,7 +658,7 @@ internal partial class Module1
                     delete((void*)memory, 8ul);
                 }
             }
-            ejc = created;
+            translationsInstance = created;
         }
     }
 
@@ -671,7 +671,7 @@ internal partial class Module1
         EnsureTranslations();
         string keyText = new string(key);
         string translated;
-        if (GetTarget((agz*)ejc).TryGetValue(keyText, out translated) && translated != null)
+        if (GetTarget((agz*)translationsInstance).TryGetValue(keyText, out translated) && translated != null)
         {
             return translated;
         }
@@ -783,9 +783,9 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe ValueType GetLockHandle()
     {
-        if (ela != null)
+        if (lockHandle != null)
         {
-            IntPtr lockPtr = new IntPtr(ela);
+            IntPtr lockPtr = new IntPtr(lockHandle);
             return (ValueType)GCHandle.FromIntPtr(lockPtr);
         }
         return null;
@@ -795,7 +795,7 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe void SetLockObject(object value)
     {
-        ela = null;
+        lockHandle = null;
         ifk(value);
     }
 
@@ -814,17 +814,17 @@ internal partial class Module1
         if (!IsLockInitialized())
         {
             SetLockObject(new object());
-            elb = 0;
+            lockReferenceCount = 0;
         }
-        elb = elb + 1;
+        lockReferenceCount = lockReferenceCount + 1;
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
     internal static void RemoveLockReference()
     {
-        elb = elb - 1;
-        if (elb == 0)
+        lockReferenceCount = lockReferenceCount - 1;
+        if (lockReferenceCount == 0)
         {
             ifm();
         }
@@ -896,9 +896,9 @@ internal partial class Module1
         if (InitializeLock())
         {
             IntPtr block = Marshal.AllocHGlobal(256);
-            eky = (delegate*<void>*)EncodePointer(block.ToPointer());
-            elc = eky;
-            ekz = 32ul;
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(block.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size = 32ul;
             result = 1;
         }
         return result;
