@@ -38,8 +38,7 @@ internal partial class Module1
 
     internal static unsafe bool EqualsIgnoreCase(std.wstring* text, std.wstring* other)
     {
-        char* otherData = WStringData(other);
-        return CompareStringOrdinal(WStringData(text), -1, otherData, -1, 1) == 2;
+        return CompareStringOrdinal(WStringData(text), -1, WStringData(other), -1, 1) == 2;
     }
 
     internal static unsafe bool LegacyUninitialize(FenlarioLegacy* fenlario)

@@ -534,8 +534,7 @@ internal partial class Module1
 
     internal static unsafe std.aen* ConstructPair(std.aen* pair, std.eq* owner, std.eq* first, std.eq* second, std.eq* third, bool* inserted)
     {
-        std._Exact_args_t tag = default(std._Exact_args_t);
-        hwl(pair, tag, owner, first, second, third, inserted);
+        hwl(pair, default(std._Exact_args_t), owner, first, second, third, inserted);
         return pair;
     }
 
@@ -785,8 +784,7 @@ internal partial class Module1
     {
         if (lockHandle != null)
         {
-            IntPtr lockPtr = new IntPtr(lockHandle);
-            return (ValueType)GCHandle.FromIntPtr(lockPtr);
+            return GCHandle.FromIntPtr(new IntPtr(lockHandle));
         }
         return null;
     }
