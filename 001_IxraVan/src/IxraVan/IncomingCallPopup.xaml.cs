@@ -24,7 +24,7 @@ namespace IxraVan
         public IncomingCallWindowClicked OnIncomingCallWindowClicked { get; set; }
         public IncomingCallWindowClosed OnIncomingCallWindowClosed { get; set; }
 
-        bool ok = true;
+        bool alive = true;
         public IncomingCallPopup()
         {
             InitializeComponent();
@@ -33,19 +33,19 @@ namespace IxraVan
             (
                 delegate()
                 {
-                    if (!ok) { return; }
+                    if (!alive) { return; }
                     System.Drawing.Rectangle workingArea = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
                     Matrix m = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice;
-                    System.Windows.Point dpi = m.Transform(new System.Windows.Point(workingArea.Right, workingArea.Bottom));
-                    Left = dpi.X - ActualWidth - 10;
-                    Top = dpi.Y - ActualHeight;
+                    System.Windows.Point corner = m.Transform(new System.Windows.Point(workingArea.Right, workingArea.Bottom));
+                    Left = corner.X - ActualWidth - 10;
+                    Top = corner.Y - ActualHeight;
                 }
             ));
         }
 
         public void Destroy()
         {
-            ok = false;
+            alive = false;
             Close();
         }
 

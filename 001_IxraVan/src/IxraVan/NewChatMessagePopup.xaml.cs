@@ -55,7 +55,7 @@ namespace IxraVan
         /// Cleared by Destroy so that the positioning callback queued in the constructor does
         /// nothing if the window is torn down before the dispatcher becomes idle.
         /// </summary>
-        bool ok = true;
+        bool alive = true;
 
         /// <summary>
         /// Tears the pop-up down from outside. It blocks the pending positioning, stops the
@@ -64,7 +64,7 @@ namespace IxraVan
         /// </summary>
         public void Destroy()
         {
-            ok = false;
+            alive = false;
             if (_fadeOutStartTimer != null)
             {
                 _fadeOutStartTimer.Stop();
@@ -353,7 +353,7 @@ namespace IxraVan
             // presentation source to read the DPI transform from.
             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ApplicationIdle, new Action(() =>
             {
-                if (!ok) return;
+                if (!alive) return;
 
                 // Screen reports the working area, which excludes the taskbar, in device pixels.
                 // TransformFromDevice converts it to WPF units. At 150% scaling, a working-area
