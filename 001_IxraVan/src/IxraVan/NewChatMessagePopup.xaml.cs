@@ -160,8 +160,8 @@ namespace IxraVan
                 {
                     // Length of the plain text gap. For "hi :smile: x", the match is at index 3,
                     // so "hi " (0..2) becomes a Run first.
-                    int ocnt = entry.index - lastIndex;
-                    string substr = val.Substring(lastIndex, ocnt);
+                    int gapLength = entry.index - lastIndex;
+                    string substr = val.Substring(lastIndex, gapLength);
                     block.Inlines.Add(new Run(substr));
                 }
 
@@ -191,12 +191,12 @@ namespace IxraVan
                     image.EndInit();
                     // Sized to 20×20 so that an image sits roughly in line with the wrapped
                     // message text.
-                    Image salt = new System.Windows.Controls.Image();
-                    salt.Source = image;
-                    salt.Height = 20;
-                    salt.Width = 20;
+                    Image emojiImage = new System.Windows.Controls.Image();
+                    emojiImage.Source = image;
+                    emojiImage.Height = 20;
+                    emojiImage.Width = 20;
 
-                    Message.Inlines.Add(salt);
+                    Message.Inlines.Add(emojiImage);
                 }
                 else
                 {
@@ -338,11 +338,11 @@ namespace IxraVan
         /// </summary>
         private void MessageWindow_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            NewChatMessageClickedEventArgs tag = new NewChatMessageClickedEventArgs()
+            NewChatMessageClickedEventArgs eventArgs = new NewChatMessageClickedEventArgs()
             {
                 Tag = this.ViewModel.Tag
             };
-            this.OnNotificationWindowClicked(sender, tag);
+            this.OnNotificationWindowClicked(sender, eventArgs);
         }
 
         public NewChatMessagePopup()
