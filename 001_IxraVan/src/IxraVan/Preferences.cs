@@ -183,7 +183,7 @@ namespace IxraVan
 
             _flashTaskBar = getRegistryInt(KEY_FLASH_TASK_BAR, 1) == 1;
 
-            _hasShowHiddenMessage = getRegistryInt(KEY_HAS_SHOWN_HIDDEN_MESSAGE, 0) == 1;
+            _hasShownHiddenMessage = getRegistryInt(KEY_HAS_SHOWN_HIDDEN_MESSAGE, 0) == 1;
 
             // Region defaults to null, unlike the other strings; GetInitialURL treats null and
             // empty alike.
@@ -203,7 +203,7 @@ namespace IxraVan
             _runtimeEnvironment = (ZenreFenEnvironment)getRegistryInt(KEY_RUNTIME_ENVIRONMENT, (int)defaultEnvironment);
             _updateEnvironment = (ZenreFenEnvironment)getRegistryInt(KEY_UPDATE_ENVIRONMENT, (int)defaultEnvironment);
 
-            var geoVal = getRegistryInt(KEY_GEOLOCATION_PERMISSION, (int)0);
+            var geoVal = getRegistryInt(KEY_GEOLOCATION_PERMISSION, (int)GeolocationPermission.Unknown);
             _geolocationPermission = (GeolocationPermission)geoVal;
 
             var useWinHTTPVal = getRegistryInt(KEY_USE_WINHTTP_PROXY, 1);
@@ -243,7 +243,7 @@ namespace IxraVan
             // so any window that registered this name recognises the broadcast. SendNotifyMessage
             // returns without waiting for the receivers.
             uint msg = Win32.RegisterWindowMessage(msgName); //unique value
-            Win32.SendNotifyMessage(Win32.HWND_BROADCAST, msg, wParam, (nint)lParam);
+            Win32.SendNotifyMessage(Win32.HWND_BROADCAST, msg, wParam, lParam);
         }
 
         private bool _autoStartOnLogin;
@@ -376,14 +376,14 @@ namespace IxraVan
             }
         }
 
-        private bool _hasShowHiddenMessage;
+        private bool _hasShownHiddenMessage;
         public bool HasShownHiddenMessage
         {
-            get { return _hasShowHiddenMessage; }
+            get { return _hasShownHiddenMessage; }
             set
             {
-                _hasShowHiddenMessage = value;
-                setRegistryInt(KEY_HAS_SHOWN_HIDDEN_MESSAGE, (_hasShowHiddenMessage ? 1 : 0));
+                _hasShownHiddenMessage = value;
+                setRegistryInt(KEY_HAS_SHOWN_HIDDEN_MESSAGE, (_hasShownHiddenMessage ? 1 : 0));
             }
         }
 
@@ -784,8 +784,6 @@ namespace IxraVan
 
         void DeleteStartupFolderShortcuts()
         {
-            string parentFolderName = System.IO.Path.GetFileName(System.Windows.Forms.Application.ExecutablePath);
-
             // Only the current user's Startup folder is scanned.
             string shortcutStartupFolder = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
             DirectoryInfo dirInfo = new DirectoryInfo(shortcutStartupFolder);
