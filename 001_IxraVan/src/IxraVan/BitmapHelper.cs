@@ -18,16 +18,16 @@ namespace IxraVan
                 // If the image is bigger than the bounds, shrink one side so the image keeps its aspect ratio
                 if (size.Width > width || size.Height > height)
                 {
-                    double ratio = (double)size.Width / (double)size.Height;
-                    if (ratio > (double)width / (double)height)
+                    double ratio = (double)size.Width / size.Height;
+                    if (ratio > (double)width / height)
                     {
                         //wider than the bounds so reduce height
-                        height = (int)((double)width / ratio);
+                        height = (int)(width / ratio);
                     }
                     else
                     {
                         //taller than the bounds so reduce width
-                        width = (int)((double)height * ratio);
+                        width = (int)(height * ratio);
                     }
                 }
             }

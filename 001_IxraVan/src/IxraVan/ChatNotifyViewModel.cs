@@ -34,7 +34,7 @@ namespace IxraVan
                         catch (Exception) { }
                     }
                 }
-                return _icon as ImageSource;
+                return _icon;
             }
         }
 

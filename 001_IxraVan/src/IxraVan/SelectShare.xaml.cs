@@ -38,7 +38,7 @@ namespace IxraVan
         public System.Windows.Controls.Image Image { get; set; }
         public ImageSource ImageSource
         {
-            get { return _bmp as ImageSource; }
+            get { return _bmp; }
         }
 
         public void setDrawingImage(System.Drawing.Image img)

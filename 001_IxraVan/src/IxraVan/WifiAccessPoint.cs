@@ -81,7 +81,7 @@ namespace IxraVan
 
             // The comparison is one-sided: the denominator is this list's distinct count. Example:
             // this has 4 MACs, other shares 2, 2/4 = 0.5, not same; sharing 3 gives 0.75, same.
-            var coincidencePercentage = (double)numCommonMacs / (double)total;
+            var coincidencePercentage = (double)numCommonMacs / total;
 
             // If more than 50% of the access points are the same, we consider it to 
             // be the same
