@@ -51,7 +51,7 @@ namespace IxraVan
             {
                 OnFindOnPageRequestsClose(this, e);
             }
-            else if (e.Key == Key.Return || e.Key == Key.Return)
+            else if (e.Key == Key.Return)
             {
                 OnFindOnPageSearchChanged(this, new FindOnPageEventArgs { Text = searchText.Text, Next = true });
             }

@@ -28,11 +28,9 @@ namespace IxraVan
                 // The body is returned whatever the HTTP status, so an error response reaches the
                 // deserializer and usually fails there, falling to the invalid result.
                 using var response = await httpClient.PostAsync(new Uri(uri), content);
-                var str = await response.Content.ReadAsStringAsync();
-                
-                return str;
+                return await response.Content.ReadAsStringAsync();
             }
-            catch (Exception ex )
+            catch (Exception)
             {
                 // Empty string signals a network failure to getLocation.
                 return "";
@@ -67,7 +65,7 @@ namespace IxraVan
 
             }
 
-            catch ( Exception ex)
+            catch (Exception)
             {
               
 

@@ -15,7 +15,7 @@ namespace IxraVan
         /// </summary>
         public Dictionary<string, object> getResult()
         {
-            Dictionary<string, object> Result = new Dictionary<string, object>()
+            return new Dictionary<string, object>()
             {
                 ["coords"] = new Dictionary<string, object>()
                 {
@@ -23,7 +23,6 @@ namespace IxraVan
                     ["longitude"] = Longitude
                 }
             };
-            return Result;
         }
     }
 }
