@@ -7,6 +7,7 @@ using System.Reactive.Linq;
 using Fenlario.NET.Sdk.Core.Types;
 using Fenlario.NET.Sdk.DeviceConnector.Protocol.Actions;
 using Fenlario.NET.Sdk.DeviceConnector.Protocol.Events;
+using Fenlario.NET.Sdk.GNP.Types;
 using HidDescriptor = Fenlario.NET.Sdk.Comm.HidDescriptor;
 using Fenlario.NET.Sdk.ToolsAndHelpers;
 using Fenlario.NET.Sdk.Utilities;
@@ -130,7 +131,7 @@ internal class HidChannel : IHidChannel
 
     private static bool FilterInGnpPackets(HidReport report)
     {
-        if (report.UsagePage == 0xFF00)
+        if (report.UsagePage == (int)GnUsagePage.GnProtocol)
         {
             return true;
         }

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Fenlario.NET.Sdk.DeviceConnector.Protocol.Events;
+using Fenlario.NET.Sdk.GNP.Types;
 
 namespace Fenlario.NET.Sdk.Comm;
 
@@ -29,7 +30,7 @@ internal class HidDescriptor : IEnumerable<HidUsage>
 
     public bool SupportsGnp()
     {
-        return Find(0xFF00, 1, ReportType.Output) != null;
+        return Find((int)GnUsagePage.GnProtocol, (int)GnUsage.Data, ReportType.Output) != null;
     }
 
     public IEnumerator<HidUsage> GetEnumerator()

@@ -1,4 +1,5 @@
 using System.Text;
+using Fenlario.NET.Sdk.GNP.Types;
 using EventHidInput = Fenlario.NET.Sdk.DeviceConnector.Protocol.Events.EventHidInput;
 
 namespace Fenlario.NET.Sdk.Comm;
@@ -21,7 +22,7 @@ internal class HidReport
         };
     }
 
-    public bool IsGnProtocol => this.UsagePage == 0xFF00 && this.Usage == 1 && this.Values.Length>1;
+    public bool IsGnProtocol => this.UsagePage == (int)GnUsagePage.GnProtocol && this.Usage == (int)GnUsage.Data && this.Values.Length>1;
 
     public override string ToString()
     {

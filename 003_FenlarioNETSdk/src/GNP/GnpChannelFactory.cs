@@ -2,6 +2,7 @@ using Fenlario.NET.Sdk.Comm;
 using Fenlario.NET.Sdk.ConnectionDetection;
 using Fenlario.NET.Sdk.Configuration;
 using Fenlario.NET.Sdk.GnProtocol;
+using Fenlario.NET.Sdk.GNP.Types;
 using Fenlario.NET.Sdk.DeviceConnector.Protocol.Actions;
 
 
@@ -32,7 +33,7 @@ namespace Fenlario.NET.Sdk.GNP {
 
         private GnpCommunicationChannel CreateGnpOverHidChannel(string transportId, IHidChannel hidChannel, IDisconnectMonitor disconnectMonitor) {
 
-            var report = hidChannel.FindDescriptor(65280, 1, ReportType.Output);
+            var report = hidChannel.FindDescriptor((int)GnUsagePage.GnProtocol, (int)GnUsage.Data, ReportType.Output);
 
             if (report == null) {
                 return null;

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Fenlario.NET.Sdk.Comm;
 using Fenlario.NET.Sdk.GnProtocol;
+using Fenlario.NET.Sdk.GNP.Types;
 
 namespace Fenlario.NET.Sdk.GNP 
 {
@@ -15,7 +16,7 @@ namespace Fenlario.NET.Sdk.GNP
 
         public HidGnpDispatcher(string transportId, IHidChannel hidChannel, HidUsage report, IGnpLock gnpLock, IPacketListener listener) : base(listener) {
 
-            if (report.UsagePage != 0xFF00 || report.Usage != 1) {
+            if (report.UsagePage != (int)GnUsagePage.GnProtocol || report.Usage != (int)GnUsage.Data) {
                 throw new ArgumentException("Invalid HID report for GNP communication.", nameof(report));
             }
 
@@ -37,7 +38,7 @@ namespace Fenlario.NET.Sdk.GNP
                 Array.Copy(data, index, segment, 0, segmentSize);
                 index += segmentSize;
 
-                hidChannel.Output(0xFF00, 1, segment);
+                hidChannel.Output((int)GnUsagePage.GnProtocol, (int)GnUsage.Data, segment);
 
             } while (index < data.Length);
 
