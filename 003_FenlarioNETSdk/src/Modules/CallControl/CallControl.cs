@@ -80,7 +80,7 @@ namespace Fenlario.NET.Sdk.Modules.CallControl
         {
             CheckHasDisconnected();
             CheckCallLockHeld("The hold state can only be modified when the call lock is held.");
-            var holdDescriptor = hidChannel.FindDescriptor( 0xFF40, 0x20, ReportType.Output);
+            var holdDescriptor = hidChannel.FindDescriptor( (int)CallControlUsagePage.GnLed, (int)LedUsage.Hold, ReportType.Output);
             if ( holdDescriptor == null )
             {
                 throw new FeatureNotSupportedException(
@@ -99,10 +99,10 @@ namespace Fenlario.NET.Sdk.Modules.CallControl
             CheckHasDisconnected();
             CheckCallLockHeld("The mute state can only be modified when the call lock is held.");
 
-            var muteDescriptor = hidChannel.FindDescriptor( 0xFF40, 0x21, ReportType.Output);
+            var muteDescriptor = hidChannel.FindDescriptor( (int)CallControlUsagePage.GnLed, (int)LedUsage.MicMute, ReportType.Output);
             if ( muteDescriptor == null )
             {
-                muteDescriptor = hidChannel.FindDescriptor(0xFF40, 0x09, ReportType.Output);
+                muteDescriptor = hidChannel.FindDescriptor((int)CallControlUsagePage.GnLed, (int)LedUsage.Mute, ReportType.Output);
             }
 
             if ( muteDescriptor == null )
@@ -123,7 +123,7 @@ namespace Fenlario.NET.Sdk.Modules.CallControl
         {
             CheckHasDisconnected();
             CheckCallLockHeld("Calls can only be started and stopped when the call lock is held.");
-            var offHookDescriptor = hidChannel.FindDescriptor( 0xFF40, 0x17, ReportType.Output);
+            var offHookDescriptor = hidChannel.FindDescriptor( (int)CallControlUsagePage.GnLed, (int)LedUsage.OffHook, ReportType.Output);
             if ( offHookDescriptor == null )
             {
                 throw new FeatureNotSupportedException(
@@ -141,8 +141,8 @@ namespace Fenlario.NET.Sdk.Modules.CallControl
         {
             CheckHasDisconnected();
             CheckCallLockHeld("The ringer state can only be modified when the call lock is held.");
-            var ringDescriptor = hidChannel.FindDescriptor( 0xFF40, 0x18, ReportType.Output);
-            var softTelephonyDescriptor = hidChannel.FindDescriptor( 0xFF30, 0x9E, ReportType.Output);
+            var ringDescriptor = hidChannel.FindDescriptor( (int)CallControlUsagePage.GnLed, (int)LedUsage.Ring, ReportType.Output);
+            var softTelephonyDescriptor = hidChannel.FindDescriptor( (int)CallControlUsagePage.GnTelephony, (int)TelephonyUsage.Ringer, ReportType.Output);
             if ( ringDescriptor == null && softTelephonyDescriptor == null )
             {
                 throw new FeatureNotSupportedException(

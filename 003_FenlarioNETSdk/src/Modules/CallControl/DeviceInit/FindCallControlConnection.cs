@@ -14,12 +14,12 @@ namespace Fenlario.NET.Sdk.Modules.CallControl.DeviceInit
         };
         
         static readonly (int usagePage, int usageId, ReportType reportType)[] CallControlDescriptors = {
-            (0xFF40, 23, ReportType.Output),
-            (0xFF40, 24, ReportType.Output),
-            (0xFF30, 158, ReportType.Output),
-            (0xFF40, 33, ReportType.Output),
-            (0xFF40, 9, ReportType.Output),
-            (0xFF40, 32, ReportType.Output)
+            ((int)CallControlUsagePage.GnLed, (int)LedUsage.OffHook, ReportType.Output),
+            ((int)CallControlUsagePage.GnLed, (int)LedUsage.Ring, ReportType.Output),
+            ((int)CallControlUsagePage.GnTelephony, (int)TelephonyUsage.Ringer, ReportType.Output),
+            ((int)CallControlUsagePage.GnLed, (int)LedUsage.MicMute, ReportType.Output),
+            ((int)CallControlUsagePage.GnLed, (int)LedUsage.Mute, ReportType.Output),
+            ((int)CallControlUsagePage.GnLed, (int)LedUsage.Hold, ReportType.Output)
         };
         
         static bool SupportsCallControlOverHid(IHidChannel hidChannel)

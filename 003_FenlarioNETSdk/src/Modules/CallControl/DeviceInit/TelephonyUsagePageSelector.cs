@@ -34,7 +34,7 @@ namespace Fenlario.NET.Sdk.Modules.CallControl.DeviceInit
         
         public static IObservable<bool> SetDefaultTelephonyFeature(IHidChannel hidChannel, IDefaultGnpChannel gnpChannel)
         {
-            var hidFeature = hidChannel.FindDescriptor(0xFF30, 0xFFFF, ReportType.Feature);
+            var hidFeature = hidChannel.FindDescriptor((int)CallControlUsagePage.GnTelephony, (int)TelephonyUsage.GnTelephonyContSet, ReportType.Feature);
             if (hidFeature != null)
             {
                 return Observable.Defer(() =>

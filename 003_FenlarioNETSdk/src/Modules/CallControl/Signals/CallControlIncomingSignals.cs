@@ -27,7 +27,7 @@ namespace Fenlario.NET.Sdk.Modules.CallControl.Signals
         IObservable<ICallControlSignal> Filter()
         {
             var inputReports = hidChannel.Input
-                .Where(report => report.UsagePage == 0xFF30 && report.Values.Length == 1)
+                .Where(report => report.UsagePage == (int)CallControlUsagePage.GnTelephony && report.Values.Length == 1)
                 .SelectMany(report =>
                 {
                     var descriptor = hidChannel.FindDescriptor(report.UsagePage, report.Usage, ReportType.Input);
@@ -36,8 +36,8 @@ namespace Fenlario.NET.Sdk.Modules.CallControl.Signals
 
             int[] validWhenInFocus =
             {
-                32, 
-                36
+                (int)TelephonyUsage.HookSwitch,
+                (int)TelephonyUsage.Redial
             };
 
             var inputWhenInFocus = inputReports
