@@ -34,7 +34,7 @@ internal class ChildConnectionDetector : IConnectionDetector
 
         var childCreations = gnp.Events
             .TakeUntil(parentEvent.Connection.OnDisconnect) // just to be certain
-            .Where(p => p.Subcommand == (Subcommand)DeviceSubcommand.AttachEvent) // subsribe to new connections
+            .Where(p => p.Subcommand == DeviceSubcommand.AttachEvent) // subsribe to new connections
             .SelectMany(TryCreateConnectionEvent) // can return new async call
             .Share();
 

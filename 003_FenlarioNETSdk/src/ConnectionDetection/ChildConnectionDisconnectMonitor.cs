@@ -16,7 +16,7 @@ internal sealed class ChildConnectionDisconnectMonitor : IDisconnectMonitor
         Address childAddress)
     {
         var childDetachEvent = parentConnection.GetChannel<IGnpCommunicationChannel>().Events
-            .Where(packet => packet.Subcommand == (Subcommand)DeviceSubcommand.DetachEvent&&
+            .Where(packet => packet.Subcommand == DeviceSubcommand.DetachEvent &&
                              packet.Data[1] == childAddress.Id)
             .Noop();
 

@@ -71,7 +71,7 @@ namespace Fenlario.NET.Sdk.ConnectionDetection
                     var serialNumberData = Utf8String.From(response);
                     serialNumbers.Add(serialNumberData.Value);
                 }
-                catch (NackException e) when ((Subcommand)e.Nack == NackSubcommand.IllegalParam)
+                catch (NackException e) when (e.Nack == NackSubcommand.IllegalParam)
                 {
                     // If the headset1 does not exist, the target will return IllegalParam. We Ignore it so we can read the serial numbers for the rest of the devices
                 }

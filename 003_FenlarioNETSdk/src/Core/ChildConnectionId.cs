@@ -39,6 +39,6 @@ namespace Fenlario.NET.Sdk.Core
                 EqualityComparer<RootConnectionId>.Default.GetHashCode(parentId),
                 gnpAddress.GetHashCode());
 
-        public override string ToString() => $"0x{((Enumeration)gnpAddress).Id:X2}@{TransportId}";
+        public override string ToString() => $"0x{gnpAddress.Id:X2}@{TransportId}";
     }
 }

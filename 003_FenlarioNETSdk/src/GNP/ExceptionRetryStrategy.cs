@@ -56,7 +56,7 @@ namespace Fenlario.NET.Sdk.GNP
             {
                 case ReplyTimeoutException _:
                     return true;
-                case NackException nackException when (Fenlario.NET.Sdk.GnProtocol.Subcommand)nackException.Nack == NackSubcommand.TransmitFailed:
+                case NackException nackException when nackException.Nack == NackSubcommand.TransmitFailed:
                     return true;
                 default:
                     return false;

@@ -86,11 +86,11 @@ namespace Fenlario.NET.Sdk.GNP
                 {
                     throw new DeviceDisconnectedException();
                 }
-                catch (NackException ex) when ((Subcommand)ex.Nack == NackSubcommand.TransmitFailed)
+                catch (NackException ex) when (ex.Nack == NackSubcommand.TransmitFailed)
                 {
                     throw new DeviceDisconnectedException("Command could not be transmitted to device", ex);
                 }
-                catch (NackException ex) when ((Subcommand)ex.Nack == NackSubcommand.UnknownCmd || (Subcommand)ex.Nack == NackSubcommand.UnknownSubCmd)
+                catch (NackException ex) when (ex.Nack == NackSubcommand.UnknownCmd || ex.Nack == NackSubcommand.UnknownSubCmd)
                 {
                     throw new FeatureNotSupportedException($"The device doesn't implement this feature: {packet.Subcommand}", ex);
                 }

@@ -6,6 +6,6 @@ internal static class IConnectionExtensions
 {
     public static bool HasGnpSupport(this IConnection connection)
     {
-        return ((IChannelCollection)connection).TryGetChannel<IDefaultGnpChannel>(out _);
+        return connection.TryGetChannel<IDefaultGnpChannel>(out _);
     }
 }

@@ -6,7 +6,7 @@ internal static class IConnectionInternalExtensions
 {
     public static bool SupportsGnp(this IConnectionInternal connection)
     {
-        return ((IChannelCollection)connection).HasChannel<IGnpCommunicationChannel>();
+        return connection.HasChannel<IGnpCommunicationChannel>();
     }
     
     public static bool ConnectedThroughDongle(this IConnectionInternal connection)
