@@ -55,7 +55,7 @@ internal class ConnectionEventFactory : IConnectionEventFactory
             // exposed to the client
             LogDisconnectDuringDiscovery(connection);
         }
-        catch (NackException rex) when (rex.Nack == NackSubcommand.TransmitFailed)
+        catch (NackException ex) when (ex.Nack == NackSubcommand.TransmitFailed)
         {
             // We highly suspect that this will be the result of a child device being disconnected
             // while discovery was ongoing. In this case, we simply discard this device.

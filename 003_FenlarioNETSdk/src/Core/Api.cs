@@ -17,7 +17,7 @@ namespace Fenlario.NET.Sdk.Core
         private bool isDisposed;
         private readonly IDisposable eventSubscription;
         private readonly VersionProvider versionProvider;
-        private readonly IDeviceDetector theDeviceDetector;
+        private readonly IDeviceDetector deviceDetector;
         private readonly ICollection<IBackgroundService> backgroundServices;
         private readonly Comm.IDeviceConnectorFeatureSwitchBoard featureSwitchBoard;
 
@@ -29,8 +29,8 @@ namespace Fenlario.NET.Sdk.Core
         public IObservable<IDevice> DeviceAdded { get; }
         public IObservable<IDevice> DeviceRemoved { get; }
         public IObservable<List<IDevice>> DeviceList { get; }
-        public List<IDevice> CurrentDevices => theDeviceDetector.GetValue().Cast<IDevice>().ToList();
-        public IObservable<Unit> InitialScanComplete => theDeviceDetector.InitialScanComplete;
+        public List<IDevice> CurrentDevices => deviceDetector.GetValue().Cast<IDevice>().ToList();
+        public IObservable<Unit> InitialScanComplete => deviceDetector.InitialScanComplete;
         public event EventHandler FatalError;
         public ITransport Transport { get; }
         public IObservable<LogEvent> LogEvents => Logger.Events;
@@ -53,7 +53,7 @@ namespace Fenlario.NET.Sdk.Core
             DeviceAdded = deviceDetector.ItemAdded.ObserveOn(ThreadPoolScheduler.Instance);
             DeviceRemoved = deviceDetector.ItemRemoved.ObserveOn(ThreadPoolScheduler.Instance);
             DeviceList = deviceDetector.ItemList.Select(devices => devices.Cast<IDevice>().ToList()).ObserveOn(ThreadPoolScheduler.Instance);
-            theDeviceDetector = deviceDetector;
+            this.deviceDetector = deviceDetector;
 
             ReadyEvents = GetReadyEvents(Transport).ObserveOn(ThreadPoolScheduler.Instance);
             this.backgroundServices = backgroundServices;
@@ -100,7 +100,7 @@ namespace Fenlario.NET.Sdk.Core
             eventSubscription.Dispose();
             Transport.FatalError -= Transport_FatalError;
             Transport.Dispose();
-            theDeviceDetector.Dispose();
+            deviceDetector.Dispose();
 
             foreach (var backgroundService in backgroundServices)
             {

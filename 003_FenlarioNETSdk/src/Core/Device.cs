@@ -190,12 +190,12 @@ namespace Fenlario.NET.Sdk.Core
         {
             switch (newDeviceId)
             {
-                case TransportDeviceId a:
+                case TransportDeviceId transportDeviceId:
                 {
-                    return CreateBasicUsbDevice(a, initialEvent);
+                    return CreateBasicUsbDevice(transportDeviceId, initialEvent);
                 }
-                case DeviceId b:
-                    return CreateGnpDevice(b, initialEvent, deviceConnectionEvents);
+                case DeviceId gnpDeviceId:
+                    return CreateGnpDevice(gnpDeviceId, initialEvent, deviceConnectionEvents);
                 default:
                     throw new UnexpectedException("Unknown Device ID type");
             }

@@ -40,17 +40,17 @@ public static class Init
         var configurationService = new ConfigurationService(logger, fileSystem);
         SdkConfiguration sdkConfiguration = configurationService.ReadConfiguration();
 
-        var configurationBoard = new DeviceConnectorFeatureSwitchBoard();
-        var deviceConnectionProvider = CreateDeviceConnectorFactory(config, sdkConfiguration);
+        var featureSwitchBoard = new DeviceConnectorFeatureSwitchBoard();
+        var deviceConnectorFactory = CreateDeviceConnectorFactory(config, sdkConfiguration);
         
-        ITransport transport = new Transport(logger, deviceConnectionProvider);
+        ITransport transport = new Transport(logger, deviceConnectorFactory);
             
         if (sdkConfiguration.TransportLogging.Enabled)
             transport = new LoggingTransport(sdkConfiguration.TransportLogging, transport, logger, fileSystem);
         
         var powerModeChangeDetector = new PowerModeChangeDetector(transport);
         
-        DeviceDetector deviceDetector = CreateDeviceDetector(sdkConfiguration, transport, logger, powerModeChangeDetector, configurationBoard);
+        DeviceDetector deviceDetector = CreateDeviceDetector(sdkConfiguration, transport, logger, powerModeChangeDetector, featureSwitchBoard);
         
         var configValidator = new ConfigValidator(logger);
         configValidator.Validate(config);
@@ -58,7 +58,7 @@ public static class Init
         var powerResumeEventHandler = new PowerResumeEventHandler(deviceDetector, powerModeChangeDetector);
 
         var backgroundServices =  new IBackgroundService[] { powerResumeEventHandler};
-        var api = new Api(deviceDetector, transport, backgroundServices, logger, configurationBoard, config);
+        var api = new Api(deviceDetector, transport, backgroundServices, logger, featureSwitchBoard, config);
 
 //The code block below disposes the API on process exit in case the SDK user forgets to dispose the main API instance.
 #pragma warning disable RCS1005

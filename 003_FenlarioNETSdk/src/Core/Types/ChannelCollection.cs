@@ -13,11 +13,9 @@ internal class ChannelCollection : IChannelCollection
 
     public ChannelCollection(IEnumerable<ICommunicationChannel> channels)
     {
-        var channelList =
+        this.channels =
             channels.ToDictionary(c => c.GetType(),
                 c => c);
-
-        this.channels = channelList;
     }
 
     public IEnumerator<ICommunicationChannel> GetEnumerator()
@@ -48,14 +46,14 @@ internal class ChannelCollection : IChannelCollection
         where T : ICommunicationChannel
     {
         var requestedChannelType = typeof(T);
-        var channelType =
+        var matchingChannel =
             channels.Where(a => requestedChannelType.IsAssignableFrom(a.Key))
                 .Select(c => c.Value)
                 .FirstOrDefault();
 
-        if (channelType is not null)
+        if (matchingChannel is not null)
         {
-            channel = (T)channelType;
+            channel = (T)matchingChannel;
             return true;
         }
 
