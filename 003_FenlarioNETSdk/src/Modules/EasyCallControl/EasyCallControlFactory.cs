@@ -36,9 +36,9 @@ public class EasyCallControlFactory : IEasyCallControlFactory
 
     public virtual async Task<ISingleCallControl> CreateSingleCallControl(IDevice device, SingleInitialState? initialState = null)
     {
-        var x = await GetSharedDependencies(device);
+        var shared = await GetSharedDependencies(device);
 
-        SingleCallControl singleCallControl = new SingleCallControl(x.connectionToUse, x.onDisconnect, x.deviceSignals, x.commands, x.stateHandler, logger);
+        SingleCallControl singleCallControl = new SingleCallControl(shared.connectionToUse, shared.onDisconnect, shared.deviceSignals, shared.commands, shared.stateHandler, logger);
 
         if (initialState != null)
         {
@@ -52,9 +52,9 @@ public class EasyCallControlFactory : IEasyCallControlFactory
     /// <inheritdoc />
     public virtual async Task<IMultiCallControl> CreateMultiCallControl(IDevice device, MultiInitialState? initialState = null)
     {
-        var x = await GetSharedDependencies(device);
+        var shared = await GetSharedDependencies(device);
 
-        var multiCallControl = new MultiCallControl(x.connectionToUse, x.onDisconnect, x.deviceSignals, x.commands, x.stateHandler, logger);
+        var multiCallControl = new MultiCallControl(shared.connectionToUse, shared.onDisconnect, shared.deviceSignals, shared.commands, shared.stateHandler, logger);
 
         if (initialState != null)
         {

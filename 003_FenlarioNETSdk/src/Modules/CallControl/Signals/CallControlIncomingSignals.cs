@@ -50,7 +50,7 @@ namespace Fenlario.NET.Sdk.Modules.CallControl.Signals
 
             return inputWhenInFocus.Merge(inputWhenInTeamsMode)
                 .Select(report => (ICallControlSignal)new CallControlSignal(report.report.Usage, report.report.Values[0] > 0,
-                    report.Item2))
+                    report.HidValueType))
                 .Catch<ICallControlSignal, Exception>(ex =>
                 {
                     logger.WriteException(ex, StackLayer.NetLib);

@@ -67,25 +67,25 @@ namespace Fenlario.NET.Sdk.Modules.EasyCallControl.Commands
                 state.HoldState = newHoldState;
                 stateHandler.OnNext(state);
 
-                var nextPauseState = newHoldState == HoldState.NotOnHold;
-                var nextResumeState = newHoldState == HoldState.OnHold;
+                var isOffHook = newHoldState == HoldState.NotOnHold;
+                var shouldHold = newHoldState == HoldState.OnHold;
 
                 var signalTypes = new List<(SignalType, bool)>()
                 {
-                    (SignalType.HookSwitch, nextPauseState),
+                    (SignalType.HookSwitch, isOffHook),
                 };
 
                 var holdCompleted = awaitSignals.Listen(signalTypes.ToArray()).ShareLastHot();
 
-                if (nextResumeState)
+                if (shouldHold)
                 {
-                    callControl.Hold(nextResumeState);
-                    callControl.OffHook(nextPauseState);
+                    callControl.Hold(shouldHold);
+                    callControl.OffHook(isOffHook);
                 }
                 else
                 {
-                    callControl.OffHook(nextPauseState);
-                    callControl.Hold(nextResumeState); 
+                    callControl.OffHook(isOffHook);
+                    callControl.Hold(shouldHold); 
                 }
             
             

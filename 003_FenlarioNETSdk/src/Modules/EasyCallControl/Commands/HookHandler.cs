@@ -82,8 +82,8 @@ namespace Fenlario.NET.Sdk.Modules.EasyCallControl.Commands
         private async Task StartFirstCall(bool fromDevice)
         {
             await callLockHandler.TakeCallLock();
-            var s = fromDevice ? Array.Empty<(SignalType, bool)>() : new []{(SignalType.HookSwitch, true)};
-            var offHookCompleted = awaitSignals.Listen(s).ShareLastHot();
+            var signalTypes = fromDevice ? Array.Empty<(SignalType, bool)>() : new []{(SignalType.HookSwitch, true)};
+            var offHookCompleted = awaitSignals.Listen(signalTypes).ShareLastHot();
             callControl.OffHook(true);
             await offHookCompleted;
             state.HoldState = HoldState.NotOnHold;

@@ -48,8 +48,8 @@ internal class AwaitSignals
                .Timeout(TimeSpan.FromMilliseconds(1000))
                .Catch<Unit, Exception>(_ =>
                 {
-                    var s = string.Join(", ", signalList.Select(signal => $"{signal.Type}: {signal.Value}").ToArray());
-                    logger.Write("Missing signals for " + s + ". State recovered.");
+                    var awaitedSignals = string.Join(", ", signalList.Select(signal => $"{signal.Type}: {signal.Value}").ToArray());
+                    logger.Write("Missing signals for " + awaitedSignals + ". State recovered.");
                     return Return(Unit.Default);
                 })
                .Finally(() =>
