@@ -56,7 +56,7 @@ internal class ConnectionFactory : IConnectionFactory
             new Comm.Hid.HidChannel(hidChannel)
         };
 
-        var deviceType = DeviceType.Any;
+        var deviceType = DefaultDeviceType;
 
         if (gnpChannel != null)
         {
