@@ -73,8 +73,7 @@ namespace Fenlario.NET.Sdk.ConnectionDetection
             {
                 var hidDescriptor = HidDescriptor.From(attach);
                 var connection = await connectionFactory
-                   .CreateConnection(attach, hidDescriptor)
-                  ;
+                   .CreateConnection(attach, hidDescriptor);
 
                 if (!connection.HasGnpSupport())
                 {

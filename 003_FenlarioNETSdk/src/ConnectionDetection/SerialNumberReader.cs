@@ -26,8 +26,7 @@ namespace Fenlario.NET.Sdk.ConnectionDetection
            
             try
             {
-                serialNumbers = await ReadConnectableSerialNumbers(gnpChannel, address)
-                   ;
+                serialNumbers = await ReadConnectableSerialNumbers(gnpChannel, address);
             }
             catch (NackException)
             {
@@ -48,8 +47,7 @@ namespace Fenlario.NET.Sdk.ConnectionDetection
         private static async Task<IReadOnlyList<string>> ReadSingleSerialNumber(IGnpCommunicationChannel gnpChannel, Address address)
         {
             PacketData response = await gnpChannel
-                .Read(address, IdentSubcommand.SerialNumber)
-               ;
+                .Read(address, IdentSubcommand.SerialNumber);
 
             return [Utf8String.From(response).Value];
         }
@@ -65,8 +63,7 @@ namespace Fenlario.NET.Sdk.ConnectionDetection
                 try
                 {
                     PacketData response = await gnpChannel
-                       .Read(primaryAddress, IdentSubcommand.ExtSn, new Raw([(byte)gnpAddress.Id]))
-                      ;
+                       .Read(primaryAddress, IdentSubcommand.ExtSn, new Raw([(byte)gnpAddress.Id]));
 
                     var serialNumberData = Utf8String.From(response);
                     serialNumbers.Add(serialNumberData.Value);
