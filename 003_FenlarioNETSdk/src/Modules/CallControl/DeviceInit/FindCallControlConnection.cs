@@ -38,11 +38,11 @@ namespace Fenlario.NET.Sdk.Modules.CallControl.DeviceInit
 
         static List<IConnection> SortConnectionsByPriority(List<IConnection> connections)
         {
-            connections.Sort((c1, c2) =>
+            connections.Sort((first, second) =>
             {
-                var consideredIndexForC1 = System.Array.IndexOf(ConnectionPriority, c1.Type);
-                var consideredIndexForC2 = System.Array.IndexOf(ConnectionPriority, c2.Type);
-                return consideredIndexForC1 - consideredIndexForC2; 
+                var firstPriority = System.Array.IndexOf(ConnectionPriority, first.Type);
+                var secondPriority = System.Array.IndexOf(ConnectionPriority, second.Type);
+                return firstPriority - secondPriority; 
             });
             return connections;
         }
