@@ -147,7 +147,7 @@ namespace Fenlario.NET.Sdk.Modules.EasyCallControl.Commands
             var offHookCompleted = awaitSignals.Listen(signalTypes).ShareLastHot();
 
             callControl.OffHook(true);
-            callControl.Hold(state.OngoingCalls == 1 ? false : true);
+            callControl.Hold(state.OngoingCalls != 1);
             return offHookCompleted;
         }
         
